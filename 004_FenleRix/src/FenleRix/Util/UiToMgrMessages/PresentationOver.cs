@@ -1,0 +1,13 @@
+namespace FenleRix.Util.UiToMgrMessages
+{
+    public class PresentationOver : MessageBase
+    {
+        /// <summary>
+        /// Id 51. This message has no payload beyond its id.
+        /// </summary>
+        public PresentationOver()
+        {
+            this.id = 51U;
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using FenleRix.IPC.Message;
+namespace FenleRix.Util.UiToMgrMessages
+{
+  public class SendDFUState : MessageBase
+  {
+    public ushort event_id;
+    public uint param;
+
+    /// <summary>
+    /// Id 18. Both values are raw encodings built by the DFU types.
+    /// </summary>
+    public SendDFUState(ushort eventId, uint prm)
+    {
+      this.id = 18U;
+      this.event_id = eventId;
+      this.param = prm;
+    }
+  }
+}

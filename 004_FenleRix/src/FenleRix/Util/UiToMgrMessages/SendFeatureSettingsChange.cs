@@ -1,0 +1,24 @@
+using FenleRix.IPC.Message;
+namespace FenleRix.Util.UiToMgrMessages
+{
+  public class SendFeatureSettingsChange : MessageBase
+  {
+    public uint device_id;
+    public uint feature_id;
+    public uint feature_hint;
+
+    public string profile_id;
+
+    /// <summary>
+    /// Id 6. The ushort feature values are widened to uint, and profId may be null.
+    /// </summary>
+    public SendFeatureSettingsChange(uint devId, uint fid, uint fhint, string profId)
+    {
+      this.id = 6U;
+      this.device_id = devId;
+      this.feature_id = fid;
+      this.feature_hint = fhint;
+      this.profile_id = profId;
+    }
+  }
+}

@@ -1,0 +1,18 @@
+using FenleRix.IPC.Message;
+namespace FenleRix.Util.UiToMgrMessages
+{
+  public class SendHostSwitchClear : MessageDeviceBase
+  {
+    public ushort host;
+
+    /// <summary>
+    /// Id 26. device_id is inherited from MessageDeviceBase.
+    /// </summary>
+    public SendHostSwitchClear(uint devId, ushort hostId)
+    {
+      this.id = 26U;
+      this.device_id = devId;
+      this.host = hostId;
+    }
+  }
+}

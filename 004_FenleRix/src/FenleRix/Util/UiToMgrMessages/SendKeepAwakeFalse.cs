@@ -1,0 +1,17 @@
+using FenleRix.IPC.Message;
+
+namespace FenleRix.Util.UiToMgrMessages
+{
+    public class SendKeepAwakeFalse : MessageBase
+    {
+        public uint intensity;
+
+        /// <summary>
+        /// Id 43. The intensity field stays 0 but is still serialized.
+        /// </summary>
+        public SendKeepAwakeFalse()
+        {
+            this.id = 43U;
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using FenleRix.IPC.Message;
+
+namespace FenleRix.Util.UiToMgrMessages
+{
+    public class SendKeepAwakeTrue : MessageBase
+    {
+        public uint intensity;
+
+        /// <summary>
+        /// Id 42. The intensity field stays 0 but is still serialized.
+        /// </summary>
+        public SendKeepAwakeTrue()
+        {
+            this.id = 42U;
+        }
+    }
+}

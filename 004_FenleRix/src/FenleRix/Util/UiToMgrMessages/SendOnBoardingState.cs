@@ -1,0 +1,18 @@
+using FenleRix.IPC.Message;
+
+namespace FenleRix.Util.UiToMgrMessages
+{
+  public class SendOnBoardingState : MessageBase
+  {
+    public string onboarding_state;
+
+    /// <summary>
+    /// Id 52. The state string is passed through unchecked.
+    /// </summary>
+    public SendOnBoardingState(string state)
+    {
+      this.id = 52U;
+      this.onboarding_state = state;
+    }
+  }
+}

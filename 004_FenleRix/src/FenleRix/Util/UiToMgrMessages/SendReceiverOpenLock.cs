@@ -1,0 +1,18 @@
+using FenleRix.IPC.Message;
+
+namespace FenleRix.Util.UiToMgrMessages
+{
+  public class SendReceiverOpenLock : MessageBase
+  {
+    public string parent_receiver_id;
+
+    /// <summary>
+    /// Id 28. The receiver id is passed through as given.
+    /// </summary>
+    public SendReceiverOpenLock(string parentReceiverId)
+    {
+      this.id = 28U;
+      this.parent_receiver_id = parentReceiverId;
+    }
+  }
+}
