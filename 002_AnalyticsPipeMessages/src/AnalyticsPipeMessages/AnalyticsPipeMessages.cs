@@ -62,6 +62,7 @@ namespace AnalyticsPipeMessages
     /// </summary>
     public enum CursorEnumFromManager
     {
+        Undefined = 0,
         Spotlight = 38802,
         Magnify = 38818,
         Circle = 38850
@@ -74,6 +75,7 @@ namespace AnalyticsPipeMessages
     [JsonConverter(typeof(StringEnumConverter))]
     public enum ControlId
     {
+        None = 0,
         LeftClick = 0x50,
         DoubleLeftClick = 0xDF,
         HoldNext = 0xDA,
@@ -101,7 +103,9 @@ namespace AnalyticsPipeMessages
     {
         Timer_Alert,
         Pop_Up_Alert,
-        None
+        None,
+        Battery_Alert_Vibration,
+        Battery_Alert_Vibration_And_Popup
     }
 
     [JsonConverter(typeof(StringEnumConverter))]

@@ -258,9 +258,9 @@ namespace GarvoNor
         public static void HoldButtonOpened(JObject json, bool isHoldNext)
         {
             _currCustomActionSelectionEvent = new CustomActionSelection(json);
-            // Hold-next selections pair with Application_White_Board, and any other selection with
-            // Application_Black_Board.
-            _currCustomAction = isHoldNext ? EventNamesEnum.Application_White_Board : EventNamesEnum.Application_Black_Board;
+            // Hold-next selections report HoldNext_Action_Changed, and hold-back selections
+            // HoldBack_Action_Changed.
+            _currCustomAction = isHoldNext ? EventNamesEnum.HoldNext_Action_Changed : EventNamesEnum.HoldBack_Action_Changed;
         }
 
         /// <summary>
