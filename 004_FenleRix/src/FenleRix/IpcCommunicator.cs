@@ -324,7 +324,7 @@ namespace FenleRix
 		//***************************************************
 	    public void NotifyOpenLockChanged(TaltaRel.ReceiverOpenLockErrorEventArgs lockArgs)
         {
-            // Errors in this list go to OpenLockErrror. Any error not listed here and not Off
+            // Errors in this list go to OpenLockErrror. Any error not listed here and not NoError
             // raises nothing.
             if (lockArgs.Error == OpenLockError.ConnectionSequenceTimeout ||
                 lockArgs.Error == OpenLockError.DeviceOutOfOTPMemory ||
@@ -336,7 +336,7 @@ namespace FenleRix
             {
                 RaiseOpenLockError(lockArgs);
             }
-            else if (lockArgs.Error == OpenLockError.Off)
+            else if (lockArgs.Error == OpenLockError.NoError)
             {
                 switch (lockArgs.State)
                 {

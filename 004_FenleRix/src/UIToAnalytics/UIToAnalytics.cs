@@ -21,7 +21,7 @@ namespace UIToAnalytics
             try
             {
                 JObject analyticsMessageBody = new JObject();
-                analyticsMessageBody["id"] = ((uint)BaseCommands.ADVANCED_SETTINGS_OPENED).ToString();
+                analyticsMessageBody["id"] = ((uint)AnalyticsPipeMessageIDs.ADVANCED_SETTINGS_OPENED).ToString();
                 analyticsMessageBody["cursor_speed"] = cursorSpeed.ToString();
                 analyticsMessageBody["cursor_centering"] = cursorCentering.ToString();
                 analyticsMessageBody["vibration_intensity"] = vibrationIntensity.ToString();
@@ -47,7 +47,7 @@ namespace UIToAnalytics
             try
             {
                 JObject analyticsMessageBody = new JObject();
-                analyticsMessageBody["id"] = ((uint)BaseCommands.ADVANCED_SETTINGS_CLOSED).ToString();
+                analyticsMessageBody["id"] = ((uint)AnalyticsPipeMessageIDs.ADVANCED_SETTINGS_CLOSED).ToString();
                 analyticsMessageBody["cursor_speed"] = cursorSpeed.ToString();
                 analyticsMessageBody["cursor_centering"] = cursorCentering.ToString();
                 analyticsMessageBody["vibration_intensity"] = vibrationIntensity.ToString();
@@ -81,7 +81,7 @@ namespace UIToAnalytics
             try
             {
                 JObject analyticsMessageBody = new JObject();
-                analyticsMessageBody["id"] = ((uint)BaseCommands.BATTERY_ALERT_EVENT).ToString();
+                analyticsMessageBody["id"] = ((uint)AnalyticsPipeMessageIDs.BATTERY_ALERT).ToString();
                 analyticsMessageBody["charge_level"] = chargeLevel.ToString();
                 // This is stored as a JSON boolean, unlike most fields, which are sent as strings.
                 analyticsMessageBody["popup"] = popup;
@@ -98,7 +98,7 @@ namespace UIToAnalytics
             try
             {
                 JObject analyticsMessageBody = new JObject();
-                analyticsMessageBody["id"] = ((uint)BaseCommands.PRESENTATION_STARTED).ToString();
+                analyticsMessageBody["id"] = ((uint)AnalyticsPipeMessageIDs.PRESENTATION_STARTED).ToString();
                 analyticsMessageBody["presentation_application"] = presentationApplication.ToString();
                 // The screens are serialized to a JSON string that is nested as a string value,
                 // not as an array.
@@ -116,7 +116,7 @@ namespace UIToAnalytics
             try
             {
                 JObject analyticsMessageBody = new JObject();
-                analyticsMessageBody["id"] = ((uint)BaseCommands.PRESENTATION_ENDED).ToString();
+                analyticsMessageBody["id"] = ((uint)AnalyticsPipeMessageIDs.PRESENTATION_ENDED).ToString();
                 AppToAnalyticsClient.SendMessage(JsonConvert.SerializeObject(analyticsMessageBody));
             }
             catch (Exception ex)
@@ -130,7 +130,7 @@ namespace UIToAnalytics
             try
             {
                 JObject analyticsMessageBody = new JObject();
-                analyticsMessageBody["id"] = ((uint)BaseCommands.KEYSTROKE_EVENT).ToString();
+                analyticsMessageBody["id"] = ((uint)AnalyticsPipeMessageIDs.KEYSTROKE).ToString();
                 analyticsMessageBody["control_id"] = controlID.ToString();
                 analyticsMessageBody["is_start"] = isStart.ToString();
                 AppToAnalyticsClient.SendMessage(JsonConvert.SerializeObject(analyticsMessageBody));
@@ -146,7 +146,7 @@ namespace UIToAnalytics
             try
             {
                 JObject analyticsMessageBody = new JObject();
-                analyticsMessageBody["id"] = ((uint)BaseCommands.TIMER_EVENT).ToString();
+                analyticsMessageBody["id"] = ((uint)AnalyticsPipeMessageIDs.TIMER_EVENT).ToString();
                 analyticsMessageBody["timer_event"] = TimerEvent.ToString();
                 AppToAnalyticsClient.SendMessage(JsonConvert.SerializeObject(analyticsMessageBody));
             }
@@ -161,7 +161,7 @@ namespace UIToAnalytics
             try
             {
                 JObject analyticsMessageBody = new JObject();
-                analyticsMessageBody["id"] = ((uint)BaseCommands.CHARGING_EVENT).ToString();
+                analyticsMessageBody["id"] = ((uint)AnalyticsPipeMessageIDs.CHARGING_EVENT).ToString();
                 analyticsMessageBody["charging_event"] = ChargingEvent.ToString();
                 AppToAnalyticsClient.SendMessage(JsonConvert.SerializeObject(analyticsMessageBody));
             }
@@ -187,7 +187,7 @@ namespace UIToAnalytics
                     analyticsMessageBody[item.HighlightName.ToString().ToLower()]["size"] = item.Size.ToString();
                 }
                 // The id is set after the loop, so an option named "id" cannot overwrite it.
-                analyticsMessageBody["id"] = ((uint)BaseCommands.ACTIVE_SETTINGS_HIGHLIGHT_OPENED).ToString();
+                analyticsMessageBody["id"] = ((uint)AnalyticsPipeMessageIDs.ACTIVE_SETTINGS_HIGHLIGHT_OPENED).ToString();
                 AppToAnalyticsClient.SendMessage(JsonConvert.SerializeObject(analyticsMessageBody));
             }
             catch (Exception ex)
@@ -209,7 +209,7 @@ namespace UIToAnalytics
                     analyticsMessageBody[item.HighlightName.ToString().ToLower()]["size"] = item.Size.ToString();
                 }
                 // The id is set after the loop, so an option named "id" cannot overwrite it.
-                analyticsMessageBody["id"] = ((uint)BaseCommands.ACTIVE_SETTINGS_HIGHLIGHT_CLOSED).ToString();
+                analyticsMessageBody["id"] = ((uint)AnalyticsPipeMessageIDs.ACTIVE_SETTINGS_HIGHLIGHT_CLOSED).ToString();
                 AppToAnalyticsClient.SendMessage(JsonConvert.SerializeObject(analyticsMessageBody));
             }
             catch (Exception ex)
@@ -223,7 +223,7 @@ namespace UIToAnalytics
             try
             {
                 JObject analyticsMessageBody = new JObject();
-                analyticsMessageBody["id"] = ((uint)BaseCommands.ACTIVE_SETTINGS_TIMER_OPENED).ToString();
+                analyticsMessageBody["id"] = ((uint)AnalyticsPipeMessageIDs.ACTIVE_SETTINGS_TIMER_OPENED).ToString();
                 analyticsMessageBody["previous_value"] = TimerValue;
                 AppToAnalyticsClient.SendMessage(JsonConvert.SerializeObject(analyticsMessageBody));
             }
@@ -238,7 +238,7 @@ namespace UIToAnalytics
             try
             {
                 JObject analyticsMessageBody = new JObject();
-                analyticsMessageBody["id"] = ((uint)BaseCommands.ACTIVE_SETTINGS_TIMER_CLOSED).ToString();
+                analyticsMessageBody["id"] = ((uint)AnalyticsPipeMessageIDs.ACTIVE_SETTINGS_TIMER_CLOSED).ToString();
                 analyticsMessageBody["new_value"] = TimerValue;
                 AppToAnalyticsClient.SendMessage(JsonConvert.SerializeObject(analyticsMessageBody));
             }
@@ -255,7 +255,7 @@ namespace UIToAnalytics
                 JObject analyticsMessageBody = new JObject();
                 // The hold-back and hold-forward actions share this method and are told apart only
                 // by the id.
-                analyticsMessageBody["id"] = (HoldBack ? (uint)BaseCommands.ACTIVE_SETTINGS_HOLD_BACK_ACTION_OPENED : (uint)BaseCommands.ACTIVE_SETTINGS_HOLD_FORWARD_ACTION_OPENED).ToString();
+                analyticsMessageBody["id"] = (HoldBack ? (uint)AnalyticsPipeMessageIDs.ACTIVE_SETTINGS_HOLD_BACK_OPENED : (uint)AnalyticsPipeMessageIDs.ACTIVE_SETTINGS_HOLD_NEXT_OPENED).ToString();
                 analyticsMessageBody["previous_value"] = CustomAction;
                 AppToAnalyticsClient.SendMessage(JsonConvert.SerializeObject(analyticsMessageBody));
             }
@@ -271,7 +271,7 @@ namespace UIToAnalytics
             {
                 JObject analyticsMessageBody = new JObject();
                 // A single closed id is used for both hold directions.
-                analyticsMessageBody["id"] = ((uint)BaseCommands.ACTIVE_SETTINGS_HOLD_CUSTOM_ACTION_CLOSED).ToString();
+                analyticsMessageBody["id"] = ((uint)AnalyticsPipeMessageIDs.ACTIVE_SETTINGS_HOLD_BUTTON_CLOSED).ToString();
                 analyticsMessageBody["new_value"] = CustomAction;
                 AppToAnalyticsClient.SendMessage(JsonConvert.SerializeObject(analyticsMessageBody));
             }
@@ -285,7 +285,7 @@ namespace UIToAnalytics
             try
             {
                 JObject analyticsMessageBody = new JObject();
-                analyticsMessageBody["id"] = ((uint)BaseCommands.ONBOARDING_CLOSED).ToString();
+                analyticsMessageBody["id"] = ((uint)AnalyticsPipeMessageIDs.ONBOARDING_CLOSED).ToString();
                 analyticsMessageBody["onboarding_state"] = ClosingState;
                 AppToAnalyticsClient.SendMessage(JsonConvert.SerializeObject(analyticsMessageBody));
             }
@@ -299,7 +299,7 @@ namespace UIToAnalytics
             try
             {
                 JObject analyticsMessageBody = new JObject();
-                analyticsMessageBody["id"] = ((uint)BaseCommands.CURSOR_STATE_REPORT).ToString();
+                analyticsMessageBody["id"] = ((uint)AnalyticsPipeMessageIDs.CURSOR_STATUS).ToString();
                 // The cursor state is stored as a JSON number, not as a string.
                 analyticsMessageBody["cursor_status"] = cursorState;
                 AppToAnalyticsClient.SendMessage(JsonConvert.SerializeObject(analyticsMessageBody));
@@ -314,7 +314,7 @@ namespace UIToAnalytics
             try
             {
                 JObject analyticsMessageBody = new JObject();
-                analyticsMessageBody["id"] = ((uint)BaseCommands.CONNECTION_FAILURE).ToString();
+                analyticsMessageBody["id"] = ((uint)AnalyticsPipeMessageIDs.CONNECTION_FAILURE).ToString();
                 analyticsMessageBody["connection_failure_type"] = ConnectionFailureType;
                 AppToAnalyticsClient.SendMessage(JsonConvert.SerializeObject(analyticsMessageBody));
             }
@@ -329,7 +329,7 @@ namespace UIToAnalytics
             try
             {
                 JObject analyticsMessageBody = new JObject();
-                analyticsMessageBody["id"] = ((uint)BaseCommands.DEVICE_ARRIVAL).ToString();
+                analyticsMessageBody["id"] = ((uint)AnalyticsPipeMessageIDs.DEVICE_ARRIVED).ToString();
                 analyticsMessageBody["connectivity_type"] = ConnectivityType;
                 analyticsMessageBody["pairing_method"] = PairingType;
                 analyticsMessageBody["battery_status"] = BatteryStatus;
@@ -346,7 +346,7 @@ namespace UIToAnalytics
             try
             {
                 JObject analyticsMessageBody = new JObject();
-                analyticsMessageBody["id"] = ((uint)BaseCommands.DFU_FAILED).ToString();
+                analyticsMessageBody["id"] = ((uint)AnalyticsPipeMessageIDs.DFU_FAILED).ToString();
                 analyticsMessageBody["dfu_error_code"] = ErrorCode.ToString();
                 AppToAnalyticsClient.SendMessage(JsonConvert.SerializeObject(analyticsMessageBody));
             }

@@ -310,12 +310,12 @@ namespace FenleRix.Util
                         // a log line.
                         switch (fw.software_id)
                         {
-                            case (uint)IpcUpdateId.eSoftwareUpdateId:
+                            case (uint)SoftwareUpdateId.Software:
                                 Logger.Instance.LogInfo(string.Format("[PIPEIPC] Received Software Update message. UpdateId {0}", fw.software_id));
                                 _ipcCommunicator.NotifySoftwareUpdate();
                                 break;
 
-                            case (uint)IpcUpdateId.eFirmwareUpdateId:
+                            case (uint)SoftwareUpdateId.DeviceFirmware:
                                 Logger.Instance.LogInfo(string.Format("[PIPEIPC] Received Firmware Update message. UpdateId {0}", fw.software_id));
                                 // A firmware-update id raises the same DFU-arrived notification as
                                 // ID_DFU_IS_AVAILABLE.

@@ -264,7 +264,7 @@ namespace FenleRix.Util
     public static void SendSetDFUState(DFUState dfuState, uint deviceId, ButtonClickEvent buttonClickEvent)
     {
       Logger.Instance.LogInfo(string.Format("[OUTPIPE] SendSetDFUState - DFU State: {0}, Device Id: 0x{1:x4}, Button Click Event: {2}", (object) dfuState, (object) deviceId, (object) buttonClickEvent));
-      DFUEvent dfuEvent = new DFUEvent(dfuState, DFUEventType.ButtonClick);
+      DFUEvent dfuEvent = new DFUEvent(dfuState, DFUEventType.event_button_click);
       DFUParameter dfuParameter = new DFUParameter(dfuEvent, deviceId, buttonClickEvent);
       SendDFUState sendData = new SendDFUState(dfuEvent.RawValue, dfuParameter.RawValue);
       string str1;
