@@ -160,7 +160,7 @@ namespace Calbelia.CalreTix.InstallerApp
 
                 if (m_Update || m_SwUpdate)
                 {
-                    lblInstalling.Text = Resources.strUpdated;
+                    lblInstalling.Text = string.Format(Resources.strUpdated, m_strVersion);
 
                     if (m_SwUpdate)
                     {
@@ -446,7 +446,7 @@ namespace Calbelia.CalreTix.InstallerApp
                 btnClose.Font = ((frmAnimation)this.ParentForm).GetFontFromResource(12.0f, true);
                 btnClose.Text = Resources.strClose;
 
-                lblInstalling.Text = Resources.strUpdating;
+                lblInstalling.Text = string.Format(Resources.strUpdating, strVersion);
 
                 if (bSwUpdate)
                 {
@@ -530,9 +530,10 @@ namespace Calbelia.CalreTix.InstallerApp
             Process[] processCollection = Process.GetProcesses();
             foreach (Process p in processCollection)
             {
-                // This is a case-insensitive substring match. Only the first matching process is
-                // checked, and it counts as started only once it has a main window.
-                if (p.ProcessName.ToLower().Contains("PresentationOnBoarding".ToLower()))
+                // This is a case-insensitive substring match on the onboarding's process name. Only
+                // the first matching process is checked, and it counts as started only once it has
+                // a main window.
+                if (p.ProcessName.ToLower().Contains(Path.GetFileNameWithoutExtension(CyriLiaExe).ToLower()))
                 {
                     mwHandle = p.MainWindowHandle;
                     break;
