@@ -81,7 +81,7 @@ namespace CyriLia
             //Try to (re)start the Analytics process, if the process was launched before then we ignore this opperation
             try
             {
-                string basePath = Calbelia.SpecialFolder.GetFolderPath(Calbelia.SpecialFolder.SpecialFolderId.LocalAppData);
+                string basePath = Calbelia.SpecialFolder.GetFolderPath(Calbelia.SpecialFolder.SpecialFolderId.CurrentAppLocation);
                 //Check if the process is already running first
                 if (!GarvoNorInteraction.IsProcessRunning(null) && GetCollectAnonymousData())
                 {

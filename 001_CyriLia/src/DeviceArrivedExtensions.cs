@@ -9,13 +9,13 @@ namespace CyriLia
 
         public static bool IsCharging(this TaltaRel.DeviceArrivedEventArgs args)
         {
-            // Only Charging counts here, so a FullyCharged battery is not treated as charging.
-            return args.BatteryStatus == FenleRix.IPC.Types.BatteryStatus.Charging;
+            // Only Recharging counts here, so a ChargeComplete battery is not treated as charging.
+            return args.BatteryStatus == FenleRix.IPC.Types.BatteryStatus.Recharging;
         }
 
         public static bool IsCharged(this TaltaRel.DeviceArrivedEventArgs args)
         {
-            return args.BatteryStatus == FenleRix.IPC.Types.BatteryStatus.FullyCharged;
+            return args.BatteryStatus == FenleRix.IPC.Types.BatteryStatus.ChargeComplete;
         }
 
         public static bool HasBatteryCritical(this TaltaRel.DeviceArrivedEventArgs args)

@@ -27,7 +27,7 @@ namespace CyriLia
 
         private static DependencyProperty DeviceConnectionTypeProperty =
             DependencyProperty.Register("DeviceConnectionType", typeof(FenleRix.IPC.Types.ConnectionType), typeof(MainWindow),
-                new FrameworkPropertyMetadata(FenleRix.IPC.Types.ConnectionType.NONE));
+                new FrameworkPropertyMetadata(FenleRix.IPC.Types.ConnectionType.Unknown));
 
         private static DependencyProperty DeviceColorProperty =
             DependencyProperty.Register("DeviceColor", typeof(DeviceColor), typeof(MainWindow),
@@ -77,7 +77,7 @@ namespace CyriLia
             if (pname.Length == 0)
             {
                 Logger.Instance.LogInfo("UI not detected while launching the OnBoarding - launching UI");
-                _onboarding.StartGarlanixPresenterUIExe();
+                _onboarding.StartGalroNoUIExe();
             }
 
             // This must run before the window closes, since OnClosing reads ShowMenuOnClose.
@@ -218,10 +218,10 @@ namespace CyriLia
         void _onboarding_DeviceConnectionTypeChanged(object sender, EventArgs e)
         {
             DeviceConnectionType = _onboarding.DeviceConnectionType;
-            // The flag is true for BLE, DONGLE and BOLT, and false for NONE and any other type.
+            // The flag is true for BLE, Unifying and Bolt, and false for Unknown and any other type.
             if (DeviceConnectionType == FenleRix.IPC.Types.ConnectionType.BLE ||
-                DeviceConnectionType == FenleRix.IPC.Types.ConnectionType.DONGLE ||
-                DeviceConnectionType == FenleRix.IPC.Types.ConnectionType.BOLT)
+                DeviceConnectionType == FenleRix.IPC.Types.ConnectionType.Unifying ||
+                DeviceConnectionType == FenleRix.IPC.Types.ConnectionType.Bolt)
             {
                 IsBLEDeviceConnected = true;
             }
@@ -645,7 +645,7 @@ namespace CyriLia
             // buttons therefore close the tour only when IPC is up.
             if (!_onboarding.IPCInstantiated)
             {
-                _onboarding.StartGarlanixPresenterUIExe();
+                _onboarding.StartGalroNoUIExe();
             }
             else
             {

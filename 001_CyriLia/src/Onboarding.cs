@@ -25,8 +25,8 @@ namespace CyriLia
 {
     internal class Onboarding : ViewModelBase, IDisposable
     {
-        private static string installedAppFolder = SpecialFolder.GetFolderPath(SpecialFolder.SpecialFolderId.ProgramData);
-        private static string userPath = SpecialFolder.GetFolderPath(SpecialFolder.SpecialFolderId.User);
+        private static string installedAppFolder = SpecialFolder.GetFolderPath(SpecialFolder.SpecialFolderId.DevicesLocation);
+        private static string userPath = SpecialFolder.GetFolderPath(SpecialFolder.SpecialFolderId.AppUserSettings);
         private enum ControlId
         {
             LeftClick = 0x50,
@@ -43,14 +43,14 @@ namespace CyriLia
         {
             try
             {
-                string userSettings = Path.Combine(SpecialFolder.GetFolderPath(SpecialFolder.SpecialFolderId.ProgramData), "userSettings.json");
-                string deviceSettings = Path.Combine(SpecialFolder.GetFolderPath(SpecialFolder.SpecialFolderId.ProgramData), string.Format("{0}.xml", "6b503"));
-                string optionsSettings = Path.Combine(SpecialFolder.GetFolderPath(SpecialFolder.SpecialFolderId.ProgramData), string.Format("{0}.xml", "options"));
+                string userSettings = Path.Combine(SpecialFolder.GetFolderPath(SpecialFolder.SpecialFolderId.DevicesLocation), "userSettings.json");
+                string deviceSettings = Path.Combine(SpecialFolder.GetFolderPath(SpecialFolder.SpecialFolderId.DevicesLocation), string.Format("{0}.xml", "6b503"));
+                string optionsSettings = Path.Combine(SpecialFolder.GetFolderPath(SpecialFolder.SpecialFolderId.DevicesLocation), string.Format("{0}.xml", "options"));
 
                 // Build product device settings path
-                string productDeviceUserSettings = Path.Combine(SpecialFolder.GetFolderPath(SpecialFolder.SpecialFolderId.ProgramData), string.Format("..\\..\\Devices\\{0}\\userSettings.json", "6b503"));
-                string productDeviceSettings = Path.Combine(SpecialFolder.GetFolderPath(SpecialFolder.SpecialFolderId.ProgramData), string.Format("..\\..\\Devices\\{0}\\{0}.xml", "6b503"));
-                string productDeviceOptionsSettings = Path.Combine(SpecialFolder.GetFolderPath(SpecialFolder.SpecialFolderId.ProgramData), string.Format("..\\..\\Devices\\{0}.xml", "options"));
+                string productDeviceUserSettings = Path.Combine(SpecialFolder.GetFolderPath(SpecialFolder.SpecialFolderId.DevicesLocation), string.Format("..\\..\\Devices\\{0}\\userSettings.json", "6b503"));
+                string productDeviceSettings = Path.Combine(SpecialFolder.GetFolderPath(SpecialFolder.SpecialFolderId.DevicesLocation), string.Format("..\\..\\Devices\\{0}\\{0}.xml", "6b503"));
+                string productDeviceOptionsSettings = Path.Combine(SpecialFolder.GetFolderPath(SpecialFolder.SpecialFolderId.DevicesLocation), string.Format("..\\..\\Devices\\{0}.xml", "options"));
 
                 // check if product device settings exists
                 if ((!File.Exists(productDeviceSettings)) || (!File.Exists(productDeviceUserSettings)) || !File.Exists(productDeviceOptionsSettings))
@@ -82,7 +82,7 @@ namespace CyriLia
 
 
         DeviceColor _deviceColor;
-        ConnectionType _deviceConnectionType = ConnectionType.None;
+        ConnectionType _deviceConnectionType = ConnectionType.Unknown;
         OnboardingState _state;
         private readonly Dictionary<string, DeviceArrivedEventArgs> _devices = new Dictionary<string, DeviceArrivedEventArgs>();
         private readonly IpcCommunicator _ipc;
@@ -467,7 +467,7 @@ namespace CyriLia
                 m.Close();
                 Logger.Instance.LogInfo(string.Format("Trying to start PresenterUI from the onboarding"));
                 string exeToRun = "CalreTixUI.exe";
-                string exeAndPath = Path.Combine(SpecialFolder.GetFolderPath(SpecialFolder.SpecialFolderId.ProgramFiles), exeToRun);
+                string exeAndPath = Path.Combine(SpecialFolder.GetFolderPath(SpecialFolder.SpecialFolderId.MainAppLocation), exeToRun);
                 Process p = new Process
                 {
                     StartInfo =
@@ -625,7 +625,7 @@ namespace CyriLia
                 while (!IPCInstantiated)
                 {
                     Logger.Instance.LogDebug("_ipc_PING sent from Onboarding");
-                    _ipc.SendPing((uint)PingType.PING_TOUR_REQUEST);
+                    _ipc.SendPing((int)PingType.PING_TOUR_REQUEST);
                     System.Threading.Thread.Sleep(1000);
                 }
             };

@@ -57,7 +57,7 @@ namespace CyriLia
         /// <summary>
         /// Overrides must call this base. Clearing the flag makes button presses in the next entry
         /// wait for that entry's animation. Stopping the timer keeps an old timeout from firing,
-        /// and RaiseError with None clears any error the state showed.
+        /// and RaiseError with NoError clears any error the state showed.
         /// </summary>
         public virtual void StateExit()
         {
@@ -69,7 +69,7 @@ namespace CyriLia
                 _timer.Dispose();
             }
 
-            Onboarding.RaiseError(this, OnboardingError.None);
+            Onboarding.RaiseError(this, OnboardingError.NoError);
         }
 
         public virtual void AnimationCompleted()
@@ -242,7 +242,7 @@ namespace CyriLia
                 }
                 else
                 {
-                    var presentersBT = presenters.Where(presenter => presenter.ConnectivityType == FenleRix.IPC.Types.ConnectionType.BT);
+                    var presentersBT = presenters.Where(presenter => presenter.ConnectivityType == FenleRix.IPC.Types.ConnectionType.Bluetooth);
                     if(presentersBT.Count() > 0)
                     {
                         var presenter = presentersBT.First();
@@ -686,7 +686,7 @@ namespace CyriLia
         {
             if (presenter.IsConnected())
             {
-                this.Onboarding.RaiseError(this, OnboardingError.None);
+                this.Onboarding.RaiseError(this, OnboardingError.NoError);
             }
             else
             {

@@ -24,7 +24,8 @@ namespace FenleRix.IPC.Types
         Bluetooth,
         BLE,
         BleOverHid,
-        Unknown
+        Unknown,
+        Bolt
     }
 
     public enum OpenLockError
