@@ -76,9 +76,10 @@ namespace CalreTix.Tests
         }
 
         [Fact]
-        public void L3_SendingWithoutTheServiceIsLoggedNotThrown()
+        public void L5_StartingTheManagerWithNothingInstalledReportsFailure()
         {
-            UIToAnalytics.UIToAnalytics.DFU_Failed(18);
+            Assert.Null(Calbelia.SpecialFolder.GetFolderPath(Calbelia.SpecialFolder.SpecialFolderId.MainAppLocation));
+            Assert.False(FenleRix.IPC.TaihoCore.StartTaihoCore());
         }
 
         [Fact]

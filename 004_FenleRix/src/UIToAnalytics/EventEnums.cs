@@ -2,7 +2,8 @@ namespace UIToAnalytics
 {
     /// <summary>
     /// Starts at 2000 so analytics ids stay clear of PipeMessages values; each later member is one
-    /// more, e.g. KEYSTROKE is 2006 and CURSOR_STATUS is 2021.
+    /// more, e.g. KEYSTROKE is 2006 and CURSOR_STATUS is 2020, the values the analytics
+    /// service's AnalyticsPipeMessageIDs give.
     /// </summary>
     public enum AnalyticsPipeMessageIDs : uint
     {
@@ -29,7 +30,7 @@ namespace UIToAnalytics
         ONBOARDING_CLOSED,
 
         /// <summary>
-        /// Continues from ONBOARDING_CLOSED 2017, so CONNECTION_FAILURE is 2018.
+        /// Continues from ONBOARDING_CLOSED 2016, so CONNECTION_FAILURE is 2017.
         /// </summary>
         CONNECTION_FAILURE,
         DEVICE_ARRIVED,
