@@ -164,8 +164,14 @@ namespace CalreTix.Tests
         }
 
         [Fact]
-        public void I5_FailedCheckStopsAndCancelExits()
+        public void I5_TooFewArgumentsOrAFailedCheckStopAndCancelExits()
         {
+            using (Process installer = Process.Start(typeof(frmAnimation).Assembly.Location, "2.5.0"))
+            {
+                Assert.True(installer.WaitForExit(20000), "with one argument the installer ends without a window");
+                Assert.Equal(0, installer.ExitCode);
+            }
+
             File.WriteAllText(Path.Combine(_setupFolder, "Setup.exe"), "not a program");
             Assert.False(Start());
 
