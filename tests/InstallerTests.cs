@@ -105,7 +105,7 @@ namespace CalreTix.Tests
 
             Click(Field<Button>(_form, "btnInstall"));
             var counter = Field<Label>(Animation, "lblCounter");
-            Assert.True(Animation.Visible, $"anim vis={Animation.Visible} eula={Field<Panel>(_form, "pnlEula").Visible} btn canselect={Field<Button>(_form, "btnInstall").CanSelect} formvis={_form.Visible} handle={_form.IsHandleCreated}");
+            Assert.True(Animation.Visible);
             Assert.Equal("Installing Calbelia Presentation Software...", Field<Label>(Animation, "lblInstalling").Text);
             // Without the install-done signal the progress holds at 91.
             Assert.True(PumpUntil(() => counter.Text == "91", 20000));
