@@ -179,7 +179,7 @@ namespace CalreTix.Tests
             Assert.True(Start());
             PumpUntil(() => false, 300);
             Click(Field<Button>(_form, "btnCancel"));
-            Assert.True(PumpUntil(() => !_form.Visible, 2000), $"cancel: formvis={_form.Visible} disposed={_form.IsDisposed} canselect={Field<Button>(_form, "btnCancel").CanSelect}");
+            Assert.True(PumpUntil(() => !_form.Visible, 2000), "Cancel closes the splash");
         }
     }
 }
