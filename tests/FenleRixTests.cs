@@ -93,7 +93,7 @@ namespace CalreTix.Tests
                 {
                     server.WaitForConnection();
                     var reader = new StreamReader(server);
-                    for (int i = 0; i < 3; i++)
+                    for (int i = 0; i < 4; i++)
                         lines.Add(reader.ReadLine());
                 }
             }) { IsBackground = true };
@@ -102,14 +102,16 @@ namespace CalreTix.Tests
             PostToMgr.SendEnumerateDevices();
             PostToMgr.SendBatteryStatusQuery(0x4082);
             PostToMgr.SendHapticFeedback(128);
+            PostToMgr.SendAppTableSettingsChange("{prof-1}", 0x4083);
 
-            Assert.True(listener.Join(10000), $"received {lines.Count} of 3 lines");
+            Assert.True(listener.Join(10000), $"received {lines.Count} of 4 lines");
             var messages = lines.Select(JObject.Parse).ToList();
             Assert.Equal((uint)PipeMessages.LDEVICEMGR_ENUMERATE_DEVICES, (uint)messages[0]["id"]);
             Assert.Equal((uint)PipeMessages.LDEVICEMGR_QUERY_BATTERY_STATUS, (uint)messages[1]["id"]);
             Assert.Equal(0x4082u, (uint)messages[1]["device_id"]);
             Assert.Equal((uint)PipeMessages.LDEVICEMGR_HAPTIC_FEEDBACK, (uint)messages[2]["id"]);
             Assert.Equal(128u, (uint)messages[2]["intensity"]);
+            Assert.Equal("{\"profile_id\":\"{prof-1}\",\"device_id\":16515,\"id\":39}", lines[3]);
         }
 
         [Fact]

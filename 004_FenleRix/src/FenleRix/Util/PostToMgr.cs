@@ -584,8 +584,7 @@ namespace FenleRix.Util
     public static void SendAppTableSettingsChange(string profId, uint devId)
     {
       Logger.Instance.LogInfo(string.Format("[OUTPIPE] SendAppTableSettingsChange - Device: 0x{0:x}, Profile: {1}", (object) devId, (object) profId));
-      // devId is logged but not passed on, so device_id always serializes as 0.
-      SendAppTableSettingsChange sendData = new SendAppTableSettingsChange(profId);
+      SendAppTableSettingsChange sendData = new SendAppTableSettingsChange(profId, devId);
       string str1;
         str1 = Newtonsoft.Json.JsonConvert.SerializeObject((object) sendData);
 
