@@ -73,12 +73,20 @@ namespace CalreTix.Tests
             Assert.Equal(2560, (int)presentation.Value["Screens"][0]["Width"]);
             Assert.Equal(1, (int)presentation.Value["HoldNext_Action_Count"]);
             Assert.Equal(0, (int)presentation.Value["HoldBack_Action_Count"]);
+
+            // The keystroke worker starts on the first keystroke and queues those that come while
+            // it is busy.
+            TaltaRel.AnalyticsProcessor.HandleKeystroke(0xDA, true);
+            TaltaRel.AnalyticsProcessor.HandleKeystroke(0xDC, true);
+            Assert.True(TaltaRel.AnalyticsProcessor.KeyPressWorker.IsBusy);
+            Assert.Single(TaltaRel.AnalyticsProcessor.KeystrokeQueue);
         }
 
         [Fact]
         public void L5_StartingTheManagerWithNothingInstalledReportsFailure()
         {
             Assert.Null(Calbelia.SpecialFolder.GetFolderPath(Calbelia.SpecialFolder.SpecialFolderId.MainAppLocation));
+            Assert.Null(Calbelia.SpecialFolder.GetVersion());
             Assert.False(FenleRix.IPC.TaihoCore.StartTaihoCore());
         }
 

@@ -29,8 +29,9 @@ namespace Calbelia
             // Open registry for CalreTix		
             RegistryKey regKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Calbelia\\CalreTix");
 
-            // Return the version number
-            return (string)regKey.GetValue("version");
+            // Return the version number, or null when the key does not exist
+            using (regKey)
+                return (string)regKey?.GetValue("version");
         }
 
         // Function to return the path based on the Special Folder ID passed.
@@ -73,6 +74,7 @@ namespace Calbelia
                             {
                                 // ignore.
                             }
+                            key.Close();
                         }
                     }
                     break;
@@ -92,6 +94,7 @@ namespace Calbelia
                             {
                                 // ignore.
                             }
+                            key.Close();
                         }
                     }
                     break;
@@ -108,6 +111,7 @@ namespace Calbelia
                             {
                                 // ignore.
                             }
+                            key.Close();
                         }
                     }
                     break;

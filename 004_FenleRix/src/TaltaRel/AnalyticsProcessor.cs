@@ -64,8 +64,8 @@ namespace TaltaRel
         }
 
         /// <summary>
-        /// Calls made while the worker is idle are not queued here; only calls arriving while
-        /// IsBusy is true are kept.
+        /// A call made while the worker is idle starts it with this keystroke; calls arriving while
+        /// IsBusy is true are queued.
         /// </summary>
         public static void HandleKeystroke(int controlID, bool isStart)
         {
@@ -73,6 +73,10 @@ namespace TaltaRel
             if (keyPressWorker.IsBusy)
             {
                 keystrokeQueue.Enqueue(tuple);
+            }
+            else
+            {
+                keyPressWorker.RunWorkerAsync(tuple);
             }
         }
     }

@@ -315,10 +315,11 @@ namespace TaltaRel
         public Boolean BLE_Supported { get; set; }
         public BluetoothRadioStatusEventArgs(Boolean avail)
         {
+            Available = avail;
         }
 
         /// <summary>
-        /// Sets both radio flags; this is the overload that fills Available.
+        /// Sets both radio flags.
         /// </summary>
         public BluetoothRadioStatusEventArgs(Boolean avail, Boolean isBLESupported)
         {

@@ -59,7 +59,7 @@ namespace TaltaRel
 
         /// <summary>
         /// Force-kills every matching process instead of asking it to close; any exception, such as
-        /// the process already exiting, is dropped.
+        /// the process already exiting, is dropped, and the remaining processes are still killed.
         /// </summary>
         public static void CloseAnalytics()
         {
@@ -67,7 +67,13 @@ namespace TaltaRel
             {
                 foreach (System.Diagnostics.Process process in System.Diagnostics.Process.GetProcessesByName("CalreTixAP"))
                 {
-                    process.Kill();
+                    try
+                    {
+                        process.Kill();
+                    }
+                    catch (Exception)
+                    {
+                    }
                 }
             }
             catch (Exception)

@@ -3,6 +3,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace UIToAnalytics
@@ -22,9 +23,9 @@ namespace UIToAnalytics
             {
                 JObject analyticsMessageBody = new JObject();
                 analyticsMessageBody["id"] = ((uint)AnalyticsPipeMessageIDs.ADVANCED_SETTINGS_OPENED).ToString();
-                analyticsMessageBody["cursor_speed"] = cursorSpeed.ToString();
+                analyticsMessageBody["cursor_speed"] = cursorSpeed.ToString(CultureInfo.InvariantCulture);
                 analyticsMessageBody["cursor_centering"] = cursorCentering.ToString();
-                analyticsMessageBody["vibration_intensity"] = vibrationIntensity.ToString();
+                analyticsMessageBody["vibration_intensity"] = vibrationIntensity.ToString(CultureInfo.InvariantCulture);
                 analyticsMessageBody["time_management_vibration"] = timeManagementVibration.ToString();
                 analyticsMessageBody["battery_alert_vibration"] = batteryAlertVibration.ToString();
                 analyticsMessageBody["start_sw_on_startup"] = startSWOnStartUp.ToString();
@@ -48,9 +49,9 @@ namespace UIToAnalytics
             {
                 JObject analyticsMessageBody = new JObject();
                 analyticsMessageBody["id"] = ((uint)AnalyticsPipeMessageIDs.ADVANCED_SETTINGS_CLOSED).ToString();
-                analyticsMessageBody["cursor_speed"] = cursorSpeed.ToString();
+                analyticsMessageBody["cursor_speed"] = cursorSpeed.ToString(CultureInfo.InvariantCulture);
                 analyticsMessageBody["cursor_centering"] = cursorCentering.ToString();
-                analyticsMessageBody["vibration_intensity"] = vibrationIntensity.ToString();
+                analyticsMessageBody["vibration_intensity"] = vibrationIntensity.ToString(CultureInfo.InvariantCulture);
                 analyticsMessageBody["time_management_vibration"] = timeManagementVibration.ToString();
                 analyticsMessageBody["battery_alert_vibration"] = batteryAlertVibration.ToString();
                 analyticsMessageBody["start_sw_on_startup"] = startSWOnStartUp.ToString();
@@ -184,7 +185,7 @@ namespace UIToAnalytics
                     analyticsMessageBody[item.HighlightName.ToString().ToLower()] = new JObject();
                     analyticsMessageBody[item.HighlightName.ToString().ToLower()]["active"] = item.IsActive.ToString();
                     analyticsMessageBody[item.HighlightName.ToString().ToLower()]["cursor_on"] = item.ShowCursor.ToString();
-                    analyticsMessageBody[item.HighlightName.ToString().ToLower()]["size"] = item.Size.ToString();
+                    analyticsMessageBody[item.HighlightName.ToString().ToLower()]["size"] = item.Size.ToString(CultureInfo.InvariantCulture);
                 }
                 // The id is set after the loop, so an option named "id" cannot overwrite it.
                 analyticsMessageBody["id"] = ((uint)AnalyticsPipeMessageIDs.ACTIVE_SETTINGS_HIGHLIGHT_OPENED).ToString();
@@ -206,7 +207,7 @@ namespace UIToAnalytics
                     analyticsMessageBody[item.HighlightName.ToString().ToLower()] = new JObject();
                     analyticsMessageBody[item.HighlightName.ToString().ToLower()]["active"] = item.IsActive.ToString();
                     analyticsMessageBody[item.HighlightName.ToString().ToLower()]["cursor_on"] = item.ShowCursor.ToString();
-                    analyticsMessageBody[item.HighlightName.ToString().ToLower()]["size"] = item.Size.ToString();
+                    analyticsMessageBody[item.HighlightName.ToString().ToLower()]["size"] = item.Size.ToString(CultureInfo.InvariantCulture);
                 }
                 // The id is set after the loop, so an option named "id" cannot overwrite it.
                 analyticsMessageBody["id"] = ((uint)AnalyticsPipeMessageIDs.ACTIVE_SETTINGS_HIGHLIGHT_CLOSED).ToString();

@@ -102,17 +102,15 @@ namespace FenleRix.Util
                         // outer catch ends the dispatcher loop for good.
                         Application.Current.Dispatcher.Invoke((System.Action)(() =>
                         {
-                            // Only NullReferenceException is contained per message, so one message
-                            // with a missing field does not stop the loop. Any other exception,
-                            // such as a JSON parse failure, passes through Invoke and ends the
-                            // dispatcher thread.
+                            // Every exception is contained per message, so one message with a
+                            // missing field or invalid JSON does not stop the loop.
                             try
                             {
                                 ProcessMessage(msg);
                             }
-                            catch (NullReferenceException)
+                            catch (Exception exc)
                             {
-                                Logger.Instance.LogError("[PIPEIPC] [WARN]: PipeServer ProcessMessage caught NullReferenceException");
+                                Logger.Instance.LogError("[PIPEIPC] [WARN]: PipeServer ProcessMessage caught " + exc.GetType().Name + ": " + exc.Message);
                             }
                         }));
                     }
@@ -205,6 +203,11 @@ namespace FenleRix.Util
                 // thread for good, and no further messages are received.
                 Logger.Instance.LogInfo("[PIPEIPC] [ERROR] Caught exception in MgrToUi pipe server: " + exc.Message);
             }
+            finally
+            {
+                // Frees the single pipe instance, so a server created again can take the name.
+                _pipeServer?.Dispose();
+            }
         }
 
         /// <summary>
@@ -223,8 +226,8 @@ namespace FenleRix.Util
             if (string.IsNullOrEmpty(msg)) return;
 
             // The JSON text "null" deserializes to null, and mb.id then throws
-            // NullReferenceException. Invalid JSON throws a JsonException, which is not caught per
-            // message.
+            // NullReferenceException. Invalid JSON throws a JsonException; the dispatcher catches
+            // and logs both per message.
             MessageBase mb = JsonConvert.DeserializeObject<MessageBase>(msg);
             switch (mb.id)
             {
@@ -412,8 +415,8 @@ namespace FenleRix.Util
                 case (uint)IpcMessageIds.ID_NOTIFY_FEATURE:
                     {
                         // These messages are read as loose JSON rather than typed classes. A
-                        // missing key makes GetValue return null, and Value<T> then throws
-                        // NullReferenceException, which the dispatcher's per-message catch logs.
+                        // missing key makes GetValue return null, and Value<T> then throws an
+                        // ArgumentNullException, which the dispatcher's per-message catch logs.
                         int controlId = JObject.Parse(msg).GetValue("control_id").Value<int>();
                         bool isStart = JObject.Parse(msg).GetValue("start").Value<bool>();
                         var e = new TaltaRel.NotifyFeatureEventArgs();

@@ -6,6 +6,7 @@ using System;
 using System.Collections;
 using System.IO;
 using System.IO.Pipes;
+using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Threading;
 using FenleRix.IPC;
@@ -103,10 +104,10 @@ namespace FenleRix.Util
     /// <summary>
     /// Starts the writer thread lazily on first use and always returns true.
     /// </summary>
+    [MethodImpl(MethodImplOptions.Synchronized)]
     private static bool OpenConnection_Async()
     {
-      // This null check runs without a lock, so two first callers at once could each start a
-      // writer thread.
+      // Synchronized, so two first callers at once start only one writer thread.
       if (_namedPipeClientThread == null)
       {
         _namedPipeClientThread = new Thread(new ThreadStart(PostToMgr.NamedPipeClientThread));
@@ -198,7 +199,6 @@ namespace FenleRix.Util
     {
       Logger.Instance.LogInfo(string.Format("[OUTPIPE] Send Start DFU Update with bootloader:{0}", (object) bootloader));
       SendstartDfuUpdate sendData = new SendstartDfuUpdate(bootloader);
-      // Set here directly as well, because the constructor ignores its bootloader argument.
       sendData.bootloader = bootloader;
       string str1;
         str1 = Newtonsoft.Json.JsonConvert.SerializeObject((object) sendData);

@@ -5,11 +5,12 @@ namespace FenleRix.Util.UiToMgrMessages
     public class SendstartDfuUpdate : MessageBase
     {
         /// <summary>
-        /// Id 46. The argument is unused, so callers must set bootloader themselves.
+        /// Id 46.
         /// </summary>
         public SendstartDfuUpdate(bool bootloader)
         {
             this.id = 46U;
+            this.bootloader = bootloader;
         }
 
         public bool bootloader { get; set; }
