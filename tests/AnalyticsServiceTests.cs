@@ -73,9 +73,13 @@ namespace CalreTix.Tests
         }
 
         [Fact]
-        public void TimerEventOutsideAPresentationIsDropped()
+        public void TimerEventAndCursorStatusOutsideAPresentationAreDropped()
         {
-            var sent = SentEvents.During(() => Send(AnalyticsPipeMessageIDs.TIMER_EVENT, new JObject { [s_JSON_IPC_TIMER_EVENT] = "Full_Screen" }));
+            var sent = SentEvents.During(() =>
+            {
+                Send(AnalyticsPipeMessageIDs.TIMER_EVENT, new JObject { [s_JSON_IPC_TIMER_EVENT] = "Full_Screen" });
+                Send(AnalyticsPipeMessageIDs.CURSOR_STATUS, new JObject { [s_JSON_IPC_CURSOR_STATUS] = (int)CursorEnumFromManager.Spotlight });
+            });
 
             Assert.Empty(sent);
         }
@@ -162,9 +166,9 @@ namespace CalreTix.Tests
             Assert.InRange(hours, 0, 0.01);
         }
 
-        private static JObject Arrival(string connectivity) => new JObject
+        private static JObject Arrival(string connectivity, string pairing = "Unifying") => new JObject
         {
-            [s_JSON_IPC_CONNECTIVITY_TYPE] = connectivity, [s_JSON_IPC_PAIRING_METHOD] = "Unifying",
+            [s_JSON_IPC_CONNECTIVITY_TYPE] = connectivity, [s_JSON_IPC_PAIRING_METHOD] = pairing,
             [s_JSON_IPC_BATTERY_STATUS] = "Discharging", [s_JSON_IPC_CHARGE_LEVEL] = "80"
         };
 
@@ -176,18 +180,21 @@ namespace CalreTix.Tests
                 Send(AnalyticsPipeMessageIDs.DEVICE_ARRIVED, Arrival("Unifying"));
                 Send(AnalyticsPipeMessageIDs.DEVICE_ARRIVED, Arrival("Unifying"));
                 Send(AnalyticsPipeMessageIDs.DEVICE_ARRIVED, Arrival("Bluetooth"));
+                Send(AnalyticsPipeMessageIDs.DEVICE_ARRIVED, Arrival("Unifying", pairing: "UnifyingReady"));
                 Send(AnalyticsPipeMessageIDs.ONBOARDING_CLOSED, new JObject { [s_JSON_IPC_ONBOARDING_STATE] = "CyriLia.GotBasicsState" });
                 Send(AnalyticsPipeMessageIDs.CONNECTION_FAILURE, new JObject { [s_JSON_IPC_CONNECTION_FAILURE_TYPE] = "Timeout" });
                 Send(AnalyticsPipeMessageIDs.DFU_FAILED, new JObject { [s_JSON_IPC_DFU_ERROR_CODE] = "18" });
             });
 
-            // The second arrival matches the first and is not reported again.
-            Assert.Equal(new[] { "Device_Arrived", "Device_Arrived", "Onboarding_Closed", "Connection_Failure", "DFU_Failed" }, sent.Select(e => e.Key));
+            // The second arrival matches the first and is not reported again; one that differs in
+            // connectivity or in pairing is.
+            Assert.Equal(new[] { "Device_Arrived", "Device_Arrived", "Device_Arrived", "Onboarding_Closed", "Connection_Failure", "DFU_Failed" }, sent.Select(e => e.Key));
             Assert.Equal("Bluetooth", (string)sent[1].Value["Connectivity_Type"]);
+            Assert.Equal("UnifyingReady", (string)sent[2].Value["Pairing_Type"]);
             Assert.Equal(80, (int)sent[0].Value["Charge_Level"]);
-            Assert.Equal("GotBasicsState", (string)sent[2].Value["Onboarding_State"]);
-            Assert.Equal("Timeout", (string)sent[3].Value["Failure_Reason"]);
-            Assert.Equal(18, (int)sent[4].Value["Error_Code"]);
+            Assert.Equal("GotBasicsState", (string)sent[3].Value["Onboarding_State"]);
+            Assert.Equal("Timeout", (string)sent[4].Value["Failure_Reason"]);
+            Assert.Equal(18, (int)sent[5].Value["Error_Code"]);
         }
 
         [Fact]

@@ -600,7 +600,7 @@ namespace AnalyticsPipeMessages
         public bool Matches(DeviceArrived other)
         {
             if (other.Connectivity_Type == this.Connectivity_Type
-                && other.Connectivity_Type == this.Connectivity_Type)
+                && other.Pairing_Type == this.Pairing_Type)
             {
                 return true;
             }

@@ -36,7 +36,7 @@ namespace AnalyticsPipeMessages
                         {
                             // Creates the key so later reads find it, but still reports no unit
                             // ID.
-                            subkey.CreateSubKey(PRESENTER_ID_REG_PATH);
+                            subkey.CreateSubKey(PRESENTER_ID_REG_PATH).Close();
                             return 0;
                         }
 
@@ -78,9 +78,9 @@ namespace AnalyticsPipeMessages
                         {
                             // CreateSubKey's returned key is not kept, so the key is reopened for
                             // writing.
-                            subkey.CreateSubKey(PRESENTER_ID_REG_PATH);
-                            var key = subkey.OpenSubKey(PRESENTER_ID_REG_PATH, true);
-                            key.SetValue(PRESENTER_COLLECT_ANONYMOUS_DATA_REG_KEY, 1);
+                            subkey.CreateSubKey(PRESENTER_ID_REG_PATH).Close();
+                            using (var key = subkey.OpenSubKey(PRESENTER_ID_REG_PATH, true))
+                                key.SetValue(PRESENTER_COLLECT_ANONYMOUS_DATA_REG_KEY, 1);
 
                             return true;
                         }
@@ -121,7 +121,8 @@ namespace AnalyticsPipeMessages
             {
                 using (var subkey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry32))
                 {
-                    using (var thisPc = subkey.OpenSubKey(PRESENTER_ID_REG_PATH, true))
+                    // CreateSubKey opens the key for writing, and creates it if it is missing.
+                    using (var thisPc = subkey.CreateSubKey(PRESENTER_ID_REG_PATH))
                     {
                         thisPc.SetValue(PRESENTER_COLLECT_ANONYMOUS_DATA_REG_KEY, Convert.ToInt32(value));
                         // Runs only after SetValue succeeds, so memory and registry agree unless

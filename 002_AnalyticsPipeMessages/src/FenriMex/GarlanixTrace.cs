@@ -87,7 +87,7 @@ namespace FenriMex
 
                 if ((int)AnalyticsLogUpToLevel == 0)
                 {
-                    TraceError(string.Format("[Logging] Failure to read, or value is 0 the Log Level from the Registry at: {0}. All logging will be turned off for this session.", LOG_REG_PATH + LOG_LEVEL_ANALYTICS_REG_KEY));
+                    Trace.TraceError(string.Format("[Logging] Failure to read, or value is 0 the Log Level from the Registry at: {0}. All logging will be turned off for this session.", LOG_REG_PATH + LOG_LEVEL_ANALYTICS_REG_KEY));
                 }
 
                 UILogUpToLevel = (LogLevel)Convert.ToInt32(Registry.GetValue(LOG_REG_PATH, LOG_LEVEL_UI_REG_KEY, 0));

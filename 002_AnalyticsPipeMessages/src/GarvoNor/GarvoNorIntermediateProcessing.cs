@@ -80,12 +80,12 @@ namespace GarvoNor
         }
 
         /// <summary>
-        /// Keeps track of what the current highlight is
+        /// Keeps track of what the current highlight is; outside a presentation it is ignored
         /// </summary>
         /// <param name="cursorStatus"></param>
         public static void CursorSet(int cursorStatus)
         {
-            _currPresentation.SetCurrHighlight(cursorStatus);
+            _currPresentation?.SetCurrHighlight(cursorStatus);
         }
 
         /// <summary>

@@ -181,6 +181,11 @@ namespace GarvoNor
             {
                 FenriMex.GarlanixTrace.TraceError("[PIPEIPC] [Analytics] [ERROR] Caught exception in MgrToAnalytics pipe server: {0}", exc.Message);
             }
+            finally
+            {
+                // Frees the single pipe instance, so a server created again can take the name.
+                _pipeServer?.Dispose();
+            }
         }
 
         /// <summary>

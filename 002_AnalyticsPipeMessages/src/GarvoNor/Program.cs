@@ -129,9 +129,10 @@ namespace GarvoNor
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception exc)
             {
-                FenriMex.GarlanixTrace.TraceError("[Analytics] Error in general process for analytics. Shutting down program.");
+                FenriMex.GarlanixTrace.TraceError("[Analytics] Error in general process for analytics. Shutting down program. Error: {0}", exc.ToString());
+                Environment.ExitCode = 1;
             }
         }
     }
