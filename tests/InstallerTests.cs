@@ -164,7 +164,7 @@ namespace CalreTix.Tests
         }
 
         [Fact]
-        public void I5_TooFewArgumentsOrAFailedCheckStopAndCancelExits()
+        public void I5_TooFewArgumentsAFailedCheckOrSetupStopAndCancelExits()
         {
             using (Process installer = Process.Start(typeof(frmAnimation).Assembly.Location, "2.5.0"))
             {
@@ -180,6 +180,13 @@ namespace CalreTix.Tests
             PumpUntil(() => false, 300);
             Click(Field<Button>(_form, "btnCancel"));
             Assert.True(PumpUntil(() => !_form.Visible, 2000), "Cancel closes the splash");
+
+            File.Copy(typeof(Setup.Program).Assembly.Location, Path.Combine(_setupFolder, "Setup.exe"));
+            Assert.True(Start());
+            PumpUntil(() => false, 300);
+            File.WriteAllText(Path.Combine(_setupFolder, "Setup.exe"), "not a program");
+            Click(Field<Button>(_form, "btnInstall"));
+            Assert.True(PumpUntil(() => !_form.Visible, 10000), "a setup that can't be started ends the splash");
         }
     }
 }

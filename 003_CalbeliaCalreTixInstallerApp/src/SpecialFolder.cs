@@ -46,6 +46,7 @@ namespace Calbelia.CalreTix.InstallerApp
                         catch
                         {
                         }
+                        regKey.Close();
                     }
                     break;
                 case SpecialFolderId.DevicesLocation:
@@ -60,6 +61,7 @@ namespace Calbelia.CalreTix.InstallerApp
                         catch
                         {
                         }
+                        regKey2.Close();
                     }
                     break;
             }

@@ -341,6 +341,7 @@ namespace Calbelia.CalreTix.InstallerApp
                     {
                         bLaunched = false;
                     }
+                    processToStart.Dispose();
                 }
             }
             return bLaunched;
@@ -404,7 +405,13 @@ namespace Calbelia.CalreTix.InstallerApp
                 // A background thread, so exiting the splash never waits on the setup launch.
                 Thread.CurrentThread.IsBackground = true;
                 
-                StartInstallation(strVersion, strTempPath);
+                // Without a running setup the install-done event never comes, so the splash ends
+                // instead of holding at 91.
+                if (!StartInstallation(strVersion, strTempPath))
+                {
+                    LogEvent("setup was not started, exiting");
+                    this.BeginInvoke(new MethodInvoker(Application.Exit));
+                }
             }).Start();
             // This requires nMaxValue > nMinValue, because equal values divide by zero. For
             // example, 0..100 over 10 seconds gives a 100 ms tick.
@@ -484,7 +491,7 @@ namespace Calbelia.CalreTix.InstallerApp
 
         /// <summary>
         /// This does not wait for Setup.exe to exit. Completion is learned only through the global
-        /// event, and the return value is ignored by StartProgress.
+        /// event; when this returns false, StartProgress ends the splash.
         /// </summary>
         public Boolean StartInstallation(string strVersion, string strTempPath)
         {
@@ -509,10 +516,12 @@ namespace Calbelia.CalreTix.InstallerApp
                         Trace.TraceInformation("[IPC] Starting " + processToStart.StartInfo.FileName);
                        bLaunched =  processToStart.Start();
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        LogEvent("start main install failed: " + ex.Message);
                         bLaunched = false;
                     }
+                    processToStart.Dispose();
                 }
             }
             return bLaunched;
@@ -586,9 +595,11 @@ namespace Calbelia.CalreTix.InstallerApp
                     Trace.TraceInformation("[IPC] Starting " + processToStart.StartInfo.FileName);
                     processToStart.Start();
                 }
-                catch
+                catch (Exception ex)
                 {
+                    LogEvent("start app for manual upgrade failed: " + ex.Message);
                 }
+                processToStart.Dispose();
             }
             else
             {

@@ -18,6 +18,14 @@ namespace Calbelia.CalreTix.InstallerApp
                 components.Dispose();
             }
             base.Dispose(disposing);
+            if (disposing)
+            {
+                // The fonts' memory is freed only together with the collection that reads it.
+                pfc.Dispose();
+                foreach (System.IntPtr ptrFont in m_fontMemory)
+                    System.Runtime.InteropServices.Marshal.FreeCoTaskMem(ptrFont);
+                m_fontMemory.Clear();
+            }
         }
 
         #region Windows Form Designer generated code

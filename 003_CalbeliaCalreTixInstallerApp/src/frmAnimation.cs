@@ -27,6 +27,7 @@ namespace Calbelia.CalreTix.InstallerApp
         private string m_strTempPath = string.Empty;
         Point m_startPoint = Point.Empty;
         PrivateFontCollection pfc = new PrivateFontCollection();
+        List<IntPtr> m_fontMemory = new List<IntPtr>();
 
         public frmAnimation()
         {
@@ -219,11 +220,12 @@ namespace Calbelia.CalreTix.InstallerApp
             int byteLength = Resources.BrownPro_Regular.Length;
             byte[] fontArray = Resources.BrownPro_Regular;
             // AddMemoryFont takes a pointer to unmanaged memory, so the resource bytes are copied
-            // into a CoTaskMem block first.
+            // into a CoTaskMem block first. The collection reads that block for as long as it is
+            // in use, so the block is freed only when the form is disposed.
             IntPtr ptrFont = System.Runtime.InteropServices.Marshal.AllocCoTaskMem(byteLength);
             System.Runtime.InteropServices.Marshal.Copy(fontArray, 0, ptrFont, byteLength);
             pfc.AddMemoryFont(ptrFont, byteLength);
-            System.Runtime.InteropServices.Marshal.FreeCoTaskMem(ptrFont);
+            m_fontMemory.Add(ptrFont);
         }
 
         public void InitBrownBoldFont()
@@ -233,7 +235,7 @@ namespace Calbelia.CalreTix.InstallerApp
             IntPtr ptrFont = System.Runtime.InteropServices.Marshal.AllocCoTaskMem(byteLength);
             System.Runtime.InteropServices.Marshal.Copy(fontArray, 0, ptrFont, byteLength);
             pfc.AddMemoryFont(ptrFont, byteLength);
-            System.Runtime.InteropServices.Marshal.FreeCoTaskMem(ptrFont);
+            m_fontMemory.Add(ptrFont);
         }
 
         private void ProceedWithInstall()
@@ -376,6 +378,7 @@ namespace Calbelia.CalreTix.InstallerApp
                     {
                         exitCode = 99;
                     }
+                    p.Dispose();
                 }
             }
             return exitCode;
