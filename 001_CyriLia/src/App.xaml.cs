@@ -65,13 +65,20 @@ namespace CyriLia
                 {
                     // For "lc:fr-FR", p[1] is "fr-FR", and text after a second colon is dropped.
                     // Every matching argument is applied, and the last one decides the culture
-                    // passed on.
+                    // passed on. A culture that does not exist is logged and skipped.
                     string[] p = arg.Split(':');
                     if (p.Length > 1)
                     {
-                        culture = p[1];
-                        CultureHelper.Instance.SetCulture(p[1]);
-                        Logger.Instance.LogInfo(String.Format("Command-line culture over-ride set to {0}", p[1]));
+                        try
+                        {
+                            CultureHelper.Instance.SetCulture(p[1]);
+                            culture = p[1];
+                            Logger.Instance.LogInfo(String.Format("Command-line culture over-ride set to {0}", p[1]));
+                        }
+                        catch (CultureNotFoundException)
+                        {
+                            Logger.Instance.LogError(String.Format("Command-line culture over-ride {0} does not exist", p[1]));
+                        }
                     }
                 }
             }

@@ -146,8 +146,8 @@ namespace CyriLia
 
             // With the same numbers, TranslateX is 800 - 1920 = -1120 and TranslateY is 600 - 1080
             // = -480.
-            TranslateXMax = (BosphorusOnboardingCanvas.ActualWidth - _currentMonitor.Bounds.Width)*dpiX;
-            TranslateYMax = (BosphorusOnboardingCanvas.ActualHeight - _currentMonitor.Bounds.Height)*dpiY;
+            TranslateXMax = BosphorusOnboardingCanvas.ActualWidth - _currentMonitor.Bounds.Width*dpiX;
+            TranslateYMax = BosphorusOnboardingCanvas.ActualHeight - _currentMonitor.Bounds.Height*dpiY;
 
             // The smaller scale is used on both axes so the canvas fills the screen without
             // overflowing either side. The translate is taken from the same axis, giving 1.8 and
@@ -672,7 +672,8 @@ namespace CyriLia
 
         /// <summary>
         /// Reads the non-public UIElement.EventHandlersStore by reflection. The store is null until
-        /// a handler has ever been added, and then an empty array is returned.
+        /// a handler has ever been added, and then an empty array is returned; so it is when the
+        /// store holds no handlers for the event.
         /// </summary>
         private static RoutedEventHandlerInfo[] GetRoutedEventHandlers(UIElement element, RoutedEvent routedEvent)
         {
@@ -688,7 +689,7 @@ namespace CyriLia
             RoutedEventHandlerInfo[] handlers =
                 (RoutedEventHandlerInfo[])getRoutedEventHandlers.Invoke(eventHandlersStore, new object[] { routedEvent });
 
-            return (handlers);
+            return (handlers ?? new RoutedEventHandlerInfo[0]);
         }
 
         /// <summary>

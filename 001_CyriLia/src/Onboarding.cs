@@ -461,6 +461,7 @@ namespace CyriLia
                 Mutex m = new Mutex(true, "LogPresenterUI", out result);
                 if (result == false)
                 {
+                    m.Close();
                     return;
                 }
 
@@ -525,6 +526,7 @@ namespace CyriLia
             if (presenter != null)
             {
                 Logger.Instance.LogInfo(string.Format("_ipc_ConnectivityStatusChanged : {0}, {1}, {2}", presenter.SlotNumber, presenter.ConnectivityType, presenter.ConnectivityStatus));
+                presenter.ConnectivityStatus = e.Status;
                 State.PresenterArrived(presenter);
             }
         }

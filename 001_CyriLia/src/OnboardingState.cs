@@ -136,12 +136,14 @@ namespace CyriLia
         private void OnTimerElapsed(object sender, ElapsedEventArgs e)
         {
             // AutoReset defaults to true, so stopping first makes each StartTimer call fire at
-            // most once. Repeating needs another StartTimer call.
-            _timer.Stop();
-            _timer.Dispose();
+            // most once. Repeating needs another StartTimer call. The timer that fired is the one
+            // stopped, since _timer may already hold a newer entry's timer.
+            var timer = (Timer)sender;
+            timer.Stop();
+            timer.Dispose();
 
-            // Only run OnTimer if the OnboardingState is active
-            if(this.Onboarding.State == this)
+            // Only run OnTimer if the OnboardingState is active and this is its current timer
+            if(this.Onboarding.State == this && timer == _timer)
             {
                 var application = Application.Current;
                 if(application != null && application.Dispatcher != null)
