@@ -88,11 +88,16 @@ namespace CyriLia
 
         /// <summary>
         /// State is read for the closing message before Dispose, so this order must be kept. The
-        /// main menu is shown first when the showmenu argument was given.
+        /// main menu is shown first when the showmenu argument was given. A close that a Closing
+        /// listener cancels does none of this.
         /// </summary>
         protected override void OnClosing(CancelEventArgs e)
         {
             base.OnClosing(e);
+            if (e.Cancel)
+            {
+                return;
+            }
             if (ShowMenuOnClose)
             {
                 _onboarding.ShowUIMainMenu();
