@@ -34,10 +34,10 @@ namespace FenleRix.Util
     {
       // Holds a message that was dequeued but not yet written, so it can be resent after a failed
       // write instead of being lost.
-      string str = (string) null;
+      string str = null;
       using (NamedPipeClientStream pipeClient = new System.IO.Pipes.NamedPipeClientStream(".", ClientAddress, System.IO.Pipes.PipeDirection.Out, System.IO.Pipes.PipeOptions.Asynchronous))
       {
-        using (StreamWriter writer = new System.IO.StreamWriter((System.IO.Stream) pipeClient))
+        using (StreamWriter writer = new System.IO.StreamWriter(pipeClient))
         {
           while (true)
           {
@@ -55,7 +55,7 @@ namespace FenleRix.Util
               }
               catch (Exception ex)
               {
-                Logger.Instance.LogInfo(string.Format("[OUTPIPE] [ERROR] Caught exception while opening pipe UiToMgr: {0}", (object) ex.Message));
+                Logger.Instance.LogInfo(string.Format("[OUTPIPE] [ERROR] Caught exception while opening pipe UiToMgr: {0}", ex.Message));
               }
             }
             if (pipeClient.IsConnected)
@@ -67,7 +67,7 @@ namespace FenleRix.Util
                 {
                   writer.WriteLine(str);
                   writer.Flush();
-                  Logger.Instance.LogInfo(string.Format("[OUTPIPE] Wrote to pipe: {0}", (object)str));
+                  Logger.Instance.LogInfo(string.Format("[OUTPIPE] Wrote to pipe: {0}", str));
                   // Cleared only after Flush succeeds; if Flush throws, the message stays in str
                   // and is retried.
                   str = "";
@@ -80,7 +80,7 @@ namespace FenleRix.Util
                     str = (string) PostToMgr._clientMessages.Dequeue();
                   writer.WriteLine(str);
                   writer.Flush();
-                  Logger.Instance.LogInfo(string.Format("[OUTPIPE] Wrote to pipe: {0}", (object)str));
+                  Logger.Instance.LogInfo(string.Format("[OUTPIPE] Wrote to pipe: {0}", str));
                   // Cleared before the next dequeue; otherwise the loop's wait check would see a
                   // stale message.
                   str = "";
@@ -88,7 +88,7 @@ namespace FenleRix.Util
               }
               catch (Exception ex)
               {
-                Logger.Instance.LogInfo(string.Format("[OUTPIPE] [ERROR] Caught exception while writing pipe UiToMgr: {0}", (object) ex.Message));
+                Logger.Instance.LogInfo(string.Format("[OUTPIPE] [ERROR] Caught exception while writing pipe UiToMgr: {0}", ex.Message));
                 // With str still set, the loop goes round again without waiting and retries the
                 // connection and the write.
                 continue;
@@ -126,19 +126,19 @@ namespace FenleRix.Util
     /// </summary>
     public static Exception SendMessage(string msg)
     {
-      Logger.Instance.LogInfo(string.Format("1[OUTPIPE] Queueing message: {0}", (object) msg));
+      Logger.Instance.LogInfo(string.Format("1[OUTPIPE] Queueing message: {0}", msg));
       if (PostToMgr.OpenConnection_Async())
       {
         lock (PostToMgr._clientMessages.SyncRoot)
         {
-          PostToMgr._clientMessages.Enqueue((object) msg);
-          Logger.Instance.LogInfo(string.Format("[OUTPIPE] Message queued: {0}", (object )msg));
+          PostToMgr._clientMessages.Enqueue(msg);
+          Logger.Instance.LogInfo(string.Format("[OUTPIPE] Message queued: {0}", msg));
         }
         // Set after the lock is released, so the writer does not wake up and then block on the
         // lock.
         PostToMgr._clientMessageAvailableEvent.Set();
       }
-      return (Exception) null;
+      return null;
     }
 
     /// <summary>
@@ -148,64 +148,38 @@ namespace FenleRix.Util
     public static void SendUiClosing()
     {
       int id = System.Diagnostics.Process.GetCurrentProcess().Id;
-      Logger.Instance.LogInfo(string.Format("[OUTPIPE] SendUiClosing - UI Process Id: 0x{0:x} ({0})", (object) id));
+      Logger.Instance.LogInfo(string.Format("[OUTPIPE] SendUiClosing - UI Process Id: 0x{0:x} ({0})", id));
       SendUiHwnd sendH = new SendUiHwnd(IntPtr.Zero, id);
-      string str1;
-        str1 = Newtonsoft.Json.JsonConvert.SerializeObject((object) sendH);
-
-      string str2 = str1;
-
-      SendMessage(str2);
+      SendMessage(Newtonsoft.Json.JsonConvert.SerializeObject(sendH));
     }
 
     public static void SendLDeviceManagerUpdateCheck()
     {
       Logger.Instance.LogInfo("[OUTPIPE] SendLDeviceManagerUpdateCheck");
       SendSoftwareUpdateCheck sendData = new SendSoftwareUpdateCheck(SoftwareUpdateId.Software);
-      string str1;
-        str1 = Newtonsoft.Json.JsonConvert.SerializeObject((object) sendData);
-
-      string str2 = str1;
-
-      SendMessage(str2);
+      SendMessage(Newtonsoft.Json.JsonConvert.SerializeObject(sendData));
     }
 
     public static void SendKeepAlive(bool isAlive)
     {
       Logger.Instance.LogInfo("[OUTPIPE] SendKeepAlive");
-      MessageBase messageBase = !isAlive ? (MessageBase) new SendKeepAwakeFalse() : (MessageBase) new SendKeepAwakeTrue();
-      string str1;
-
-        str1 = Newtonsoft.Json.JsonConvert.SerializeObject((object) messageBase);
-
-      string str2 = str1;
-
-      SendMessage(str2);
+      MessageBase messageBase = !isAlive ? new SendKeepAwakeFalse() : new SendKeepAwakeTrue();
+      SendMessage(Newtonsoft.Json.JsonConvert.SerializeObject(messageBase));
     }
 
     public static void SendPing(int value)
     {
       Logger.Instance.LogInfo("[OUTPIPE] SendPing");
       SendPing sendData = new SendPing(value);
-      string str1;
-        str1 = Newtonsoft.Json.JsonConvert.SerializeObject((object) sendData);
-
-      string str2 = str1;
-
-      SendMessage(str2);
+      SendMessage(Newtonsoft.Json.JsonConvert.SerializeObject(sendData));
     }
 
     public static void SendstartDfuUpdate(bool bootloader)
     {
-      Logger.Instance.LogInfo(string.Format("[OUTPIPE] Send Start DFU Update with bootloader:{0}", (object) bootloader));
+      Logger.Instance.LogInfo(string.Format("[OUTPIPE] Send Start DFU Update with bootloader:{0}", bootloader));
       SendstartDfuUpdate sendData = new SendstartDfuUpdate(bootloader);
       sendData.bootloader = bootloader;
-      string str1;
-        str1 = Newtonsoft.Json.JsonConvert.SerializeObject((object) sendData);
-
-      string str2 = str1;
-
-      SendMessage(str2);
+      SendMessage(Newtonsoft.Json.JsonConvert.SerializeObject(sendData));
     }
 
     public static void SendPresentationStarted(string monitor, int left, int right, int top, int bottom)
@@ -217,98 +191,60 @@ namespace FenleRix.Util
       presentationStarted.Right = right;
       presentationStarted.Top = top;
       presentationStarted.Bottom = bottom;
-      string str1;
-        str1 = Newtonsoft.Json.JsonConvert.SerializeObject((object) presentationStarted);
-
-      string str2 = str1;
-
-      SendMessage(str2);
+      SendMessage(Newtonsoft.Json.JsonConvert.SerializeObject(presentationStarted));
     }
 
     public static void SendPresentationOver()
     {
       Logger.Instance.LogInfo("[OUTPIPE] Send Presentation Over");
       PresentationOver presentationOver = new PresentationOver();
-      string str1;
-        str1 = Newtonsoft.Json.JsonConvert.SerializeObject((object) presentationOver);
-
-      string str2 = str1;
-
-      SendMessage(str2);
+      SendMessage(Newtonsoft.Json.JsonConvert.SerializeObject(presentationOver));
     }
 
     public static void SendHapticFeedback(uint intensity)
     {
       Logger.Instance.LogInfo("[OUTPIPE] SendHapticFeedback");
       SendHapticFeedback sendHapticFeedback = new SendHapticFeedback(intensity);
-      string str1;
-        str1 = Newtonsoft.Json.JsonConvert.SerializeObject((object) sendHapticFeedback);
-
-      string str2 = str1;
-
-      SendMessage(str2);
+      SendMessage(Newtonsoft.Json.JsonConvert.SerializeObject(sendHapticFeedback));
     }
 
     public static void SendGetGlobalButtonSwapState()
     {
       Logger.Instance.LogInfo("[OUTPIPE] SendGetGlobalButtonSwapState");
       GenericMessage sendData = new GenericMessage(PipeMessages.LDEVICEMGR_GET_GLOBAL_BUTTON_SWAP_STATE);
-      string str1;
-        str1 = Newtonsoft.Json.JsonConvert.SerializeObject((object) sendData);
-
-      string str2 = str1;
-
-      SendMessage(str2);
+      SendMessage(Newtonsoft.Json.JsonConvert.SerializeObject(sendData));
     }
 
     public static void SendSetDFUState(DFUState dfuState, uint deviceId, ButtonClickEvent buttonClickEvent)
     {
-      Logger.Instance.LogInfo(string.Format("[OUTPIPE] SendSetDFUState - DFU State: {0}, Device Id: 0x{1:x4}, Button Click Event: {2}", (object) dfuState, (object) deviceId, (object) buttonClickEvent));
+      Logger.Instance.LogInfo(string.Format("[OUTPIPE] SendSetDFUState - DFU State: {0}, Device Id: 0x{1:x4}, Button Click Event: {2}", dfuState, deviceId, buttonClickEvent));
       DFUEvent dfuEvent = new DFUEvent(dfuState, DFUEventType.event_button_click);
       DFUParameter dfuParameter = new DFUParameter(dfuEvent, deviceId, buttonClickEvent);
       SendDFUState sendData = new SendDFUState(dfuEvent.RawValue, dfuParameter.RawValue);
-      string str1;
-        str1 = Newtonsoft.Json.JsonConvert.SerializeObject((object) sendData);
-
-      string str2 = str1;
-
-      SendMessage(str2);
+      SendMessage(Newtonsoft.Json.JsonConvert.SerializeObject(sendData));
     }
 
     public static void SendSetGlobalButtonSwapState(GlobalButtonSwapState state)
     {
-      Logger.Instance.LogInfo(string.Format("[OUTPIPE] SendSetGlobalButtonSwapState - State: {0}", (object) state));
+      Logger.Instance.LogInfo(string.Format("[OUTPIPE] SendSetGlobalButtonSwapState - State: {0}", state));
       SendSetSwap sendData = new SendSetSwap(state);
-      string str1;
-        str1 = Newtonsoft.Json.JsonConvert.SerializeObject((object) sendData);
-
-      string str2 = str1;
-
-      SendMessage(str2);
+      SendMessage(Newtonsoft.Json.JsonConvert.SerializeObject(sendData));
     }
 
     public static void SendFullSoftwareUpdateCheck()
     {
       Logger.Instance.LogInfo("[OUTPIPE] SendFullSoftwareUpdateCheck");
       SendSoftwareUpdateCheck sendData = new SendSoftwareUpdateCheck(SoftwareUpdateId.FullSoftware);
-      string str1;
-        str1 = Newtonsoft.Json.JsonConvert.SerializeObject((object) sendData);
-
-      string str2 = str1;
-
-      SendMessage(str2);
+      SendMessage(Newtonsoft.Json.JsonConvert.SerializeObject(sendData));
     }
 
     public static void SendPendingUpdatesAvailableCheck()
     {
       SendSoftwareUpdateCheck sendData = new SendSoftwareUpdateCheck(SoftwareUpdateId.ExistingPackages);
-      string str1;
-        str1 = Newtonsoft.Json.JsonConvert.SerializeObject((object) sendData);
+      string str = Newtonsoft.Json.JsonConvert.SerializeObject(sendData);
 
-      string str2 = str1;
-
-      Logger.Instance.LogInfo(string.Format("[OUTPIPE] SendPendingUpdatesAvailableCheck - {0}", (object) str2));
-      SendMessage(str2);
+      Logger.Instance.LogInfo(string.Format("[OUTPIPE] SendPendingUpdatesAvailableCheck - {0}", str));
+      SendMessage(str);
     }
 
     public static void SendInstallPendingUpdates()
@@ -317,109 +253,66 @@ namespace FenleRix.Util
       // Parameter 1 on ExistingPackages asks for an install; 2 in the skip request asks for a
       // skip, and none means only a check.
       SendSoftwareUpdateCheck sendData = new SendSoftwareUpdateCheck(SoftwareUpdateId.ExistingPackages, 1U);
-      string str1;
-        str1 = Newtonsoft.Json.JsonConvert.SerializeObject((object) sendData);
-
-      string str2 = str1;
-
-      SendMessage(str2);
+      SendMessage(Newtonsoft.Json.JsonConvert.SerializeObject(sendData));
     }
 
     public static void SendSkipAvailablePendingUpdates()
     {
       Logger.Instance.LogInfo("[OUTPIPE] SendSkipAvailablePendingUpdates");
       SendSoftwareUpdateCheck sendData = new SendSoftwareUpdateCheck(SoftwareUpdateId.ExistingPackages, 2U);
-      string str1;
-        str1 = Newtonsoft.Json.JsonConvert.SerializeObject((object) sendData);
-
-      string str2 = str1;
-
-      SendMessage(str2);
+      SendMessage(Newtonsoft.Json.JsonConvert.SerializeObject(sendData));
     }
 
     public static void SendBatteryStatusQuery(uint deviceId)
     {
-      Logger.Instance.LogInfo(string.Format("[OUTPIPE] SendBatteryStatusQuery - Device: 0x{0:x}", (object) deviceId));
+      Logger.Instance.LogInfo(string.Format("[OUTPIPE] SendBatteryStatusQuery - Device: 0x{0:x}", deviceId));
       GenericDeviceMessage sendData = new GenericDeviceMessage(PipeMessages.LDEVICEMGR_QUERY_BATTERY_STATUS, deviceId);
-      string str1;
-        str1 = Newtonsoft.Json.JsonConvert.SerializeObject((object) sendData);
-
-      string str2 = str1;
-
-      SendMessage(str2);
+      SendMessage(Newtonsoft.Json.JsonConvert.SerializeObject(sendData));
     }
 
     public static void SendDeviceFirmwareVersionQuery(uint deviceId)
     {
-      Logger.Instance.LogInfo(string.Format("[OUTPIPE] SendDeviceFirmwareVersionQuery - Device: 0x{0:x}", (object) deviceId));
+      Logger.Instance.LogInfo(string.Format("[OUTPIPE] SendDeviceFirmwareVersionQuery - Device: 0x{0:x}", deviceId));
       GenericDeviceMessage sendData = new GenericDeviceMessage(PipeMessages.LDEVICEMGR_QUERY_FIRMWARE_VERSION, deviceId);
-      string str1;
-        str1 = Newtonsoft.Json.JsonConvert.SerializeObject((object) sendData);
-
-      string str2 = str1;
-
-      SendMessage(str2);
+      SendMessage(Newtonsoft.Json.JsonConvert.SerializeObject(sendData));
     }
 
     public static void SendDeviceFirmwareUpdateCheck(uint deviceId)
     {
-      Logger.Instance.LogInfo(string.Format("[OUTPIPE] SendDeviceFirmwareUpdateCheck - Device: 0x{0:x}", (object) deviceId));
+      Logger.Instance.LogInfo(string.Format("[OUTPIPE] SendDeviceFirmwareUpdateCheck - Device: 0x{0:x}", deviceId));
       SendDeviceSoftwareUpdateCheck sendData = new SendDeviceSoftwareUpdateCheck(SoftwareUpdateId.DeviceFirmware, deviceId);
-      string str1;
-        str1 = Newtonsoft.Json.JsonConvert.SerializeObject((object) sendData);
-
-      string str2 = str1;
-
-      SendMessage(str2);
+      SendMessage(Newtonsoft.Json.JsonConvert.SerializeObject(sendData));
     }
 
     public static void SendDeviceVideoUpdateCheck(uint deviceId)
     {
-      Logger.Instance.LogInfo(string.Format("[OUTPIPE] SendDeviceVideoUpdateCheck - Device: 0x{0:x}", (object) deviceId));
+      Logger.Instance.LogInfo(string.Format("[OUTPIPE] SendDeviceVideoUpdateCheck - Device: 0x{0:x}", deviceId));
       SendDeviceSoftwareUpdateCheck sendData = new SendDeviceSoftwareUpdateCheck(SoftwareUpdateId.DeviceVideo, deviceId);
-      string str1;
-        str1 = Newtonsoft.Json.JsonConvert.SerializeObject((object) sendData);
-
-      string str2 = str1;
-
-      SendMessage(str2);
+      SendMessage(Newtonsoft.Json.JsonConvert.SerializeObject(sendData));
     }
 
     public static void SendEnumerateDevices()
     {
       GenericMessage sendData = new GenericMessage(PipeMessages.LDEVICEMGR_ENUMERATE_DEVICES);
-      string str1;
-        str1 = Newtonsoft.Json.JsonConvert.SerializeObject((object) sendData);
+      string str = Newtonsoft.Json.JsonConvert.SerializeObject(sendData);
 
-      string str2 = str1;
-
-      Logger.Instance.LogInfo(string.Format("[OUTPIPE] SendEnumerateDevices - {0}", (object) str2));
-      SendMessage(str2);
+      Logger.Instance.LogInfo(string.Format("[OUTPIPE] SendEnumerateDevices - {0}", str));
+      SendMessage(str);
     }
 
     public static void SendGlobalSettingsChange()
     {
       Logger.Instance.LogInfo("[OUTPIPE] SendGlobalSettingsChange");
       GenericMessage sendData = new GenericMessage(PipeMessages.LDEVICEMGR_CORE_SETTINGS_UPDATED);
-      string str1;
-        str1 = Newtonsoft.Json.JsonConvert.SerializeObject((object) sendData);
-
-      string str2 = str1;
-
-      SendMessage(str2);
+      SendMessage(Newtonsoft.Json.JsonConvert.SerializeObject(sendData));
     }
 
     public static void SendRestoreDefaults(uint deviceId)
     {
-      Logger.Instance.LogInfo(string.Format("[OUTPIPE] SendRestoreDefaults - Device: 0x{0:x}", (object) deviceId));
+      Logger.Instance.LogInfo(string.Format("[OUTPIPE] SendRestoreDefaults - Device: 0x{0:x}", deviceId));
       // Sends the same id as the global settings change, but with a device id attached.
       GenericDeviceMessage sendData = new GenericDeviceMessage(PipeMessages.LDEVICEMGR_CORE_SETTINGS_UPDATED, deviceId);
-      string str1;
-        str1 = Newtonsoft.Json.JsonConvert.SerializeObject((object) sendData);
-
-      string str2 = str1;
-
-      SendMessage(str2);
+      SendMessage(Newtonsoft.Json.JsonConvert.SerializeObject(sendData));
     }
 
     /// <summary>
@@ -427,14 +320,9 @@ namespace FenleRix.Util
     /// </summary>
     public static bool SendFeatureSettingsChange(uint deviceId, ushort featureId, ushort featureHint, string profId)
     {
-      Logger.Instance.LogInfo(string.Format("[OUTPIPE] SendFeatureSettingsChange - Device: 0x{0:x}, Feature: 0x{1:x}, Profile: {2}", (object) deviceId, (object) featureId, (object) profId));
-      SendFeatureSettingsChange sendData = new SendFeatureSettingsChange(deviceId, (uint) featureId, (uint) featureHint, profId);
-      string str1;
-        str1 = Newtonsoft.Json.JsonConvert.SerializeObject((object) sendData);
-
-      string str2 = str1;
-
-      SendMessage(str2);
+      Logger.Instance.LogInfo(string.Format("[OUTPIPE] SendFeatureSettingsChange - Device: 0x{0:x}, Feature: 0x{1:x}, Profile: {2}", deviceId, featureId, profId));
+      SendFeatureSettingsChange sendData = new SendFeatureSettingsChange(deviceId, featureId, featureHint, profId);
+      SendMessage(Newtonsoft.Json.JsonConvert.SerializeObject(sendData));
 
       return true;
     }
@@ -442,19 +330,14 @@ namespace FenleRix.Util
     public static bool SendFeatureSettingsChange(uint deviceId, ushort featureId, ushort featureHint)
     {
       // A null profile goes out as a JSON null profile_id.
-      return PostToMgr.SendFeatureSettingsChange(deviceId, featureId, featureHint, (string) null);
+      return PostToMgr.SendFeatureSettingsChange(deviceId, featureId, featureHint, null);
     }
 
     public static void SendQueryBluetoothRadioStatus()
     {
       Logger.Instance.LogInfo("[OUTPIPE] SendQueryBluetoothRadioStatus");
       GenericMessage sendData = new GenericMessage(PipeMessages.LDEVICEMGR_QUERY_BLUETOOTH_RADIO_STATUS);
-      string str1;
-        str1 = Newtonsoft.Json.JsonConvert.SerializeObject((object) sendData);
-
-      string str2 = str1;
-
-      SendMessage(str2);
+      SendMessage(Newtonsoft.Json.JsonConvert.SerializeObject(sendData));
     }
 
     /// <summary>
@@ -466,131 +349,79 @@ namespace FenleRix.Util
     {
       Logger.Instance.LogInfo(string.Format("[OUTPIPE] SendPrimaryEnumerationStatus - Status: {0} ({1}), IsEnumerating: {2}, Counter: {3}", new object[]
       {
-        (object) status,
-        (object) (uint) status,
-        (object) isEnumerating,
-        (object)_sendPrimaryEnumerationStatusCounter
+        status,
+        (uint) status,
+        isEnumerating,
+        _sendPrimaryEnumerationStatusCounter
       }));
       // The current value is sent and the counter increased afterwards, so the first message
       // carries 0.
       SendPrimaryEnumStatus sendData = new SendPrimaryEnumStatus(status, isEnumerating, _sendPrimaryEnumerationStatusCounter);
       _sendPrimaryEnumerationStatusCounter++;
-      string str1;
-        str1 = Newtonsoft.Json.JsonConvert.SerializeObject((object) sendData);
-
-      string str2 = str1;
-
-      SendMessage(str2);
+      SendMessage(Newtonsoft.Json.JsonConvert.SerializeObject(sendData));
     }
 
     public static void SendReceiverOpenLock(string parentReceiverId)
     {
-      Logger.Instance.LogInfo(string.Format("[OUTPIPE] SendReceiverOpenLock - ParentReceiverId: {0}", (object) parentReceiverId));
+      Logger.Instance.LogInfo(string.Format("[OUTPIPE] SendReceiverOpenLock - ParentReceiverId: {0}", parentReceiverId));
       SendReceiverOpenLock sendData = new SendReceiverOpenLock(parentReceiverId);
-      string str1;
-        str1 = Newtonsoft.Json.JsonConvert.SerializeObject((object) sendData);
-
-      string str2 = str1;
-
-      SendMessage(str2);
+      SendMessage(Newtonsoft.Json.JsonConvert.SerializeObject(sendData));
     }
 
     public static void SendReceiverCloseLock(string parentReceiverId)
     {
-      Logger.Instance.LogInfo(string.Format("[OUTPIPE] SendReceiverCloseLock - ParentReceiverId: {0}", (object) parentReceiverId));
+      Logger.Instance.LogInfo(string.Format("[OUTPIPE] SendReceiverCloseLock - ParentReceiverId: {0}", parentReceiverId));
       SendReceiverCloseLock sendData = new SendReceiverCloseLock(parentReceiverId);
-      string str1;
-
-        str1 = Newtonsoft.Json.JsonConvert.SerializeObject((object) sendData);
-
-      string str2 = str1;
-
-      SendMessage(str2);
+      SendMessage(Newtonsoft.Json.JsonConvert.SerializeObject(sendData));
     }
 
     public static void SendDpiShiftChanged(uint deviceId)
     {
-      Logger.Instance.LogInfo(string.Format("[OUTPIPE] SendDpiShiftChanged - Device: {0:x}", (object) deviceId));
+      Logger.Instance.LogInfo(string.Format("[OUTPIPE] SendDpiShiftChanged - Device: {0:x}", deviceId));
       GenericDeviceMessage sendData = new GenericDeviceMessage(PipeMessages.LDEVICEMGR_DPI_SETTING_CHANGED, deviceId);
-      string str1;
-
-        str1 = Newtonsoft.Json.JsonConvert.SerializeObject((object) sendData);
-
-      string str2 = str1;
-
-      SendMessage(str2);
+      SendMessage(Newtonsoft.Json.JsonConvert.SerializeObject(sendData));
     }
 
     public static void SendGetHostSwitchInfo(uint deviceId)
     {
-      Logger.Instance.LogInfo(string.Format("[OUTPIPE] SendGetHostSwitchInfo - Device: {0:x}", (object) deviceId));
+      Logger.Instance.LogInfo(string.Format("[OUTPIPE] SendGetHostSwitchInfo - Device: {0:x}", deviceId));
       GenericDeviceMessage sendData = new GenericDeviceMessage(PipeMessages.LDEVICEMGR_1814_HOSTSWITCH_GETHOSTINFO, deviceId);
-      string str1;
-        str1 = Newtonsoft.Json.JsonConvert.SerializeObject((object) sendData);
-
-      string str2 = str1;
-
-      SendMessage(str2);
+      SendMessage(Newtonsoft.Json.JsonConvert.SerializeObject(sendData));
     }
 
     public static void SendClearHostSwitchCookie(uint deviceId, ushort channel)
     {
-      Logger.Instance.LogInfo(string.Format("[OUTPIPE] SendClearHostSwitchCookie - Device: {0:x}, Channel: {1}", (object) deviceId, (object) channel));
+      Logger.Instance.LogInfo(string.Format("[OUTPIPE] SendClearHostSwitchCookie - Device: {0:x}, Channel: {1}", deviceId, channel));
       SendHostSwitchClear sendData = new SendHostSwitchClear(deviceId, channel);
-      string str1;
-        str1 = Newtonsoft.Json.JsonConvert.SerializeObject((object) sendData);
-
-      string str2 = str1;
-
-      SendMessage(str2);
+      SendMessage(Newtonsoft.Json.JsonConvert.SerializeObject(sendData));
     }
 
     public static void SendQuerySoftwareCrosslinkDevices()
     {
       Logger.Instance.LogInfo("[OUTPIPE] SendQuerySoftwareCrosslinkDevices");
       GenericMessage sendData = new GenericMessage(PipeMessages.LDEVICEMGR_QUERY_SOFTWARE_CROSSLINK_DEVICES);
-      string str1;
-        str1 = Newtonsoft.Json.JsonConvert.SerializeObject((object) sendData);
-
-      string str2 = str1;
-
-      SendMessage(str2);
+      SendMessage(Newtonsoft.Json.JsonConvert.SerializeObject(sendData));
     }
 
     public static void SendGet1815HostInfo(uint deviceId)
     {
-      Logger.Instance.LogInfo(string.Format("[OUTPIPE] SendGet1815HostInfo - Device: {0:x}", (object) deviceId));
+      Logger.Instance.LogInfo(string.Format("[OUTPIPE] SendGet1815HostInfo - Device: {0:x}", deviceId));
       GenericDeviceMessage sendData = new GenericDeviceMessage(PipeMessages.LDEVICEMGR_1815_HOSTSINFOS_GETHOSTINFOS, deviceId);
-      string str1;
-        str1 = Newtonsoft.Json.JsonConvert.SerializeObject((object) sendData);
-
-      string str2 = str1;
-
-      SendMessage(str2);
+      SendMessage(Newtonsoft.Json.JsonConvert.SerializeObject(sendData));
     }
 
     public static void SendGet4531HostInfo(uint deviceId)
     {
-      Logger.Instance.LogInfo(string.Format("[OUTPIPE] SendGet4531HostInfo - Device: {0:x}", (object) deviceId));
+      Logger.Instance.LogInfo(string.Format("[OUTPIPE] SendGet4531HostInfo - Device: {0:x}", deviceId));
       GenericDeviceMessage sendData = new GenericDeviceMessage(PipeMessages.LDEVICEMGR_4531_MULTIPLATFORM_GET_PLATFORM_INFO, deviceId);
-      string str1;
-        str1 = Newtonsoft.Json.JsonConvert.SerializeObject((object) sendData);
-
-      string str2 = str1;
-
-      SendMessage(str2);
+      SendMessage(Newtonsoft.Json.JsonConvert.SerializeObject(sendData));
     }
 
     public static void SendAppTableSettingsChange(string profId, uint devId)
     {
-      Logger.Instance.LogInfo(string.Format("[OUTPIPE] SendAppTableSettingsChange - Device: 0x{0:x}, Profile: {1}", (object) devId, (object) profId));
+      Logger.Instance.LogInfo(string.Format("[OUTPIPE] SendAppTableSettingsChange - Device: 0x{0:x}, Profile: {1}", devId, profId));
       SendAppTableSettingsChange sendData = new SendAppTableSettingsChange(profId, devId);
-      string str1;
-        str1 = Newtonsoft.Json.JsonConvert.SerializeObject((object) sendData);
-
-      string str2 = str1;
-
-      SendMessage(str2);
+      SendMessage(Newtonsoft.Json.JsonConvert.SerializeObject(sendData));
     }
 
     public static void SendAppTableSettingsChange(string profId)
@@ -600,28 +431,18 @@ namespace FenleRix.Util
 
     public static void SendOnBoardingClosingState(string State)
     {
-      Logger.Instance.LogInfo(string.Format("[OUTPIPE] SendOnBoardingClosingState - State: {0}", (object) State));
+      Logger.Instance.LogInfo(string.Format("[OUTPIPE] SendOnBoardingClosingState - State: {0}", State));
       SendOnBoardingState sendData = new SendOnBoardingState(State);
-      string str1;
-        str1 = Newtonsoft.Json.JsonConvert.SerializeObject((object) sendData);
-
-      string str2 = str1;
-
-      SendMessage(str2);
+      SendMessage(Newtonsoft.Json.JsonConvert.SerializeObject(sendData));
     }
 
     public static void SendShowUI()
     {
       Logger.Instance.LogInfo("[OUTPIPE] SendShowUI");
       MessageBase messageBase = new MessageBase();
-      // A raw id is used here, with no dedicated message class.
-      messageBase.id = 53;
-      string str1;
-        str1 = Newtonsoft.Json.JsonConvert.SerializeObject((object) messageBase);
-
-      string str2 = str1;
-
-      SendMessage(str2);
+      // The id is set directly here, with no dedicated message class.
+      messageBase.id = (uint) PipeMessages.LDEVICEMGR_SHOW_UI;
+      SendMessage(Newtonsoft.Json.JsonConvert.SerializeObject(messageBase));
     }
   }
 }

@@ -1,3 +1,5 @@
+using FenleRix.IPC.Message;
+
 namespace FenleRix.Util.UiToMgrMessages
 {
     public class PresentationOver : MessageBase
@@ -7,7 +9,7 @@ namespace FenleRix.Util.UiToMgrMessages
         /// </summary>
         public PresentationOver()
         {
-            this.id = 51U;
+            this.id = (uint) PipeMessages.LDEVICEMGR_PRESENTATION_OVER;
         }
     }
 }

@@ -1,3 +1,5 @@
+using FenleRix.IPC.Message;
+
 namespace FenleRix.Util.UiToMgrMessages
 {
     public class PresentationStarted:MessageBase
@@ -8,7 +10,7 @@ namespace FenleRix.Util.UiToMgrMessages
         /// </summary>
         public PresentationStarted()
         {
-            this.id = 50U;
+            this.id = (uint) PipeMessages.LDEVICEMGR_PRESENTATION_STARTED;
         }
 
         public string Monitor { get; set; }

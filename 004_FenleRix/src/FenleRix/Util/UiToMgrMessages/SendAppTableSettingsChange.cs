@@ -12,7 +12,7 @@ namespace FenleRix.Util.UiToMgrMessages
     /// </summary>
     public SendAppTableSettingsChange(string profId)
     {
-      this.id = 39U;
+      this.id = (uint) PipeMessages.LDEVICEMGR_APPTABLE_SETTINGS_UPDATED;
       this.profile_id = profId;
     }
 

@@ -11,7 +11,7 @@ namespace FenleRix.Util.UiToMgrMessages
     /// </summary>
     public SendDFUState(ushort eventId, uint prm)
     {
-      this.id = 18U;
+      this.id = (uint) PipeMessages.LDEVICEMGR_SET_DFU_STATE;
       this.event_id = eventId;
       this.param = prm;
     }

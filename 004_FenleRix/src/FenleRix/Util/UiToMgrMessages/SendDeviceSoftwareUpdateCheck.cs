@@ -12,7 +12,7 @@ namespace FenleRix.Util.UiToMgrMessages
     /// </summary>
     public SendDeviceSoftwareUpdateCheck(SoftwareUpdateId swId, uint devId)
     {
-      this.id = 14U;
+      this.id = (uint) PipeMessages.LDEVICEMGR_CHECK_SOFTWARE_UPDATE;
       this.software_id = (uint) swId;
       this.software_id_param = devId;
     }

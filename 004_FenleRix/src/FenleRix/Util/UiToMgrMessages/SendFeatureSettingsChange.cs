@@ -14,7 +14,7 @@ namespace FenleRix.Util.UiToMgrMessages
     /// </summary>
     public SendFeatureSettingsChange(uint devId, uint fid, uint fhint, string profId)
     {
-      this.id = 6U;
+      this.id = (uint) PipeMessages.LDEVICEMGR_CORE_SETTINGS_UPDATED;
       this.device_id = devId;
       this.feature_id = fid;
       this.feature_hint = fhint;

@@ -11,7 +11,7 @@ namespace FenleRix.Util.UiToMgrMessages
         /// </summary>
         public SendHapticFeedback(uint intensity)
         {
-            this.id = 41U;
+            this.id = (uint) PipeMessages.LDEVICEMGR_HAPTIC_FEEDBACK;
             this.intensity = intensity;
         }
     }

@@ -10,7 +10,7 @@ namespace FenleRix.Util.UiToMgrMessages
     /// </summary>
     public SendHostSwitchClear(uint devId, ushort hostId)
     {
-      this.id = 26U;
+      this.id = (uint) PipeMessages.LDEVICEMGR_1814_HOSTSWITCH_CLEAR_COOKIE;
       this.device_id = devId;
       this.host = hostId;
     }

@@ -11,7 +11,7 @@ namespace FenleRix.Util.UiToMgrMessages
         /// </summary>
         public SendKeepAwakeFalse()
         {
-            this.id = 43U;
+            this.id = (uint) PipeMessages.LDEVICEMGR_KEEP_AWAKE_FALSE;
         }
     }
 }

@@ -11,7 +11,7 @@ namespace FenleRix.Util.UiToMgrMessages
         /// </summary>
         public SendKeepAwakeTrue()
         {
-            this.id = 42U;
+            this.id = (uint) PipeMessages.LDEVICEMGR_KEEP_AWAKE_TRUE;
         }
     }
 }

@@ -11,7 +11,7 @@ namespace FenleRix.Util.UiToMgrMessages
     /// </summary>
     public SendOnBoardingState(string state)
     {
-      this.id = 52U;
+      this.id = (uint) PipeMessages.LDEVICEMGR_ONBOARDING_STATE;
       this.onboarding_state = state;
     }
   }

@@ -11,7 +11,7 @@ namespace FenleRix.Util.UiToMgrMessages
         /// </summary>
         public SendPing(int ping)
         {
-            this.id = 44U;
+            this.id = (uint) PipeMessages.LDEVICEMGR_PING;
             this.ping = ping;
         }
     }

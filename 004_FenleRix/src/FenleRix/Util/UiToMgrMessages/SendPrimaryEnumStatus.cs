@@ -14,7 +14,7 @@ namespace FenleRix.Util.UiToMgrMessages
     /// </summary>
     public SendPrimaryEnumStatus(PrimaryEnumerationStatus stat, bool isEnum, uint counter)
     {
-      this.id = 23U;
+      this.id = (uint) PipeMessages.LDEVICEMGR_PRIMARY_ENUMERATION_STATUS;
       this.status = (uint) stat;
       this.enumerating = isEnum ? 1U : 0U;
       this.counter = counter;

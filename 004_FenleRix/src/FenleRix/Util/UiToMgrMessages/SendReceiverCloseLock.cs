@@ -11,7 +11,7 @@ namespace FenleRix.Util.UiToMgrMessages
     /// </summary>
     public SendReceiverCloseLock(string parentReceiverId)
     {
-      this.id = 30U;
+      this.id = (uint) PipeMessages.LDEVICEMGR_RECEIVER_CLOSE_LOCK;
       this.parent_receiver_id = parentReceiverId;
     }
   }

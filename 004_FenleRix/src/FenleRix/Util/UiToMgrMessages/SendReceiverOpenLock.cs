@@ -11,7 +11,7 @@ namespace FenleRix.Util.UiToMgrMessages
     /// </summary>
     public SendReceiverOpenLock(string parentReceiverId)
     {
-      this.id = 28U;
+      this.id = (uint) PipeMessages.LDEVICEMGR_RECEIVER_OPEN_LOCK;
       this.parent_receiver_id = parentReceiverId;
     }
   }

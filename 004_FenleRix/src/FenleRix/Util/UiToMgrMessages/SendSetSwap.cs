@@ -11,7 +11,7 @@ namespace FenleRix.Util.UiToMgrMessages
     /// </summary>
     public SendSetSwap(GlobalButtonSwapState state)
     {
-      this.id = 17U;
+      this.id = (uint) PipeMessages.LDEVICEMGR_SET_GLOBAL_BUTTON_SWAP_STATE;
       this.button_swap_state = state;
     }
   }

@@ -13,7 +13,7 @@ namespace FenleRix.Util.UiToMgrMessages
     /// </summary>
     public SendSoftwareUpdateCheck(SoftwareUpdateId swId)
     {
-      this.id = 14U;
+      this.id = (uint) PipeMessages.LDEVICEMGR_CHECK_SOFTWARE_UPDATE;
       this.software_id = (uint) swId;
     }
 

@@ -11,7 +11,7 @@ namespace FenleRix.Util.UiToMgrMessages
     /// </summary>
     public SendUiClosing(int pid)
     {
-      id = 9;
+      id = (uint) PipeMessages.LDEVICEMGR_UI_HWND_SET;
       process_id = pid;
     }
   }

@@ -1,3 +1,4 @@
+using FenleRix.IPC.Message;
 using System;
 
 namespace FenleRix.Util.UiToMgrMessages
@@ -12,7 +13,7 @@ namespace FenleRix.Util.UiToMgrMessages
     /// </summary>
     public SendUiHwnd(IntPtr uiHwnd, int pid)
     {
-      this.id = 9U;
+      this.id = (uint) PipeMessages.LDEVICEMGR_UI_HWND_SET;
       this.hwnd = (uint) (int) uiHwnd;
       this.process_id = pid;
     }

@@ -9,7 +9,7 @@ namespace FenleRix.Util.UiToMgrMessages
         /// </summary>
         public SendstartDfuUpdate(bool bootloader)
         {
-            this.id = 46U;
+            this.id = (uint) PipeMessages.LDEVICEMGR_DFU_START_UPGRADE;
             this.bootloader = bootloader;
         }
 
