@@ -425,7 +425,7 @@ namespace CyriLia
             _ipc.EnumerationStarted += _ipc_EnumerationStarted;
             _ipc.EnumerationFinished += _ipc_EnumerationFinished;
             _ipc.ConnectivityStatusChanged += _ipc_ConnectivityStatusChanged;
-            _ipc.BatteryStatusStatusChanged += _ipc_BatteryStatusStatusChanged;
+            _ipc.BatteryStatusChanged += _ipc_BatteryStatusChanged;
             _ipc.Feature += _ipc_Feature;
 
             CheckBLEStatus();
@@ -531,12 +531,12 @@ namespace CyriLia
             }
         }
 
-        void _ipc_BatteryStatusStatusChanged(object sender, BatteryStatusChangedEventArgs e)
+        void _ipc_BatteryStatusChanged(object sender, BatteryStatusChangedEventArgs e)
         {
             var presenter = _devices.Values.FirstOrDefault(d => d.SlotNumber == e.SlotNumber);
             if (presenter != null)
             {
-                Logger.Instance.LogInfo(string.Format("_ipc_BatteryStatusStatusChanged : {0}, {1}, {2}, {3}, {4}",
+                Logger.Instance.LogInfo(string.Format("_ipc_BatteryStatusChanged : {0}, {1}, {2}, {3}, {4}",
                     presenter.SlotNumber, presenter.ConnectivityType, presenter.ConnectivityStatus, presenter.BatteryStatus, presenter.ChargeLevel));
                 presenter.BatteryStatus = e.Status;
                 presenter.ChargeLevel = e.ChargeLevel;

@@ -35,8 +35,8 @@ namespace FenleRix
         public event EventHandler<TaltaRel.DeviceArrivedEventArgs> PresenterArrived;
         public event EventHandler<TaltaRel.DeviceDepartedEventArgs> PresenterDeparted;
         public event EventHandler<TaltaRel.ConnectivityStatusChangedEventArgs> ConnectivityStatusChanged;
-        public event EventHandler<TaltaRel.BatteryStatusChangedEventArgs> BatteryStatusStatusChanged;
-        public event EventHandler<TaltaRel.BatteryStatusChangedEventArgs> BatteryStatusStatusCriticalChanged;
+        public event EventHandler<TaltaRel.BatteryStatusChangedEventArgs> BatteryStatusChanged;
+        public event EventHandler<TaltaRel.BatteryStatusChangedEventArgs> BatteryStatusCriticalChanged;
         public event EventHandler<TaltaRel.NotifyFeatureEventArgs> Feature;
         public event EventHandler<TaltaRel.PingEventArgs> Ping;
         public event EventHandler<TaltaRel.DFUArrivedArgs> DFUArrived;
@@ -46,7 +46,7 @@ namespace FenleRix
         public event EventHandler<TaltaRel.DFUStatusArgs> DFUStatus;
         public event EventHandler<TaltaRel.DFUErrorArgs> DFUError;
         public event EventHandler<TaltaRel.BluetoothRadioStatusEventArgs> BluetoothRadioStatus;
-        public event EventHandler<TaltaRel.ReceiverOpenLockErrorEventArgs> OpenLockErrror;
+        public event EventHandler<TaltaRel.ReceiverOpenLockErrorEventArgs> OpenLockFailed;
         public event EventHandler<TaltaRel.FirmwareVersionChangedEventArgs> FirmwareInfoReceived;
         public event EventHandler SoftwareUpdateReceived;
         public event EventHandler<TaltaRel.ReceiverOpenLockErrorEventArgs> OpenLockOpen;
@@ -198,8 +198,7 @@ namespace FenleRix
 	            // charge creates no analytics entry.
 	            if (arrArgs.ChargeLevel > 0)
 	            {
-		            string batterystatus = arrArgs.BatteryStatus.ToString();
-		            UIToAnalytics.UIToAnalytics.Device_Arrival(arrArgs.ConnectivityType.ToString(), arrArgs.PairingType.ToString(), (int)arrArgs.ChargeLevel, batterystatus);
+		            UIToAnalytics.UIToAnalytics.Device_Arrival(arrArgs.ConnectivityType.ToString(), arrArgs.PairingType.ToString(), (int)arrArgs.ChargeLevel, arrArgs.BatteryStatus.ToString());
 	            }
                 // Each presenter arrival asks the manager for that device's firmware version. The
                 // answer comes back through NotifyFirmware and raises FirmwareInfoReceived.
@@ -291,11 +290,11 @@ namespace FenleRix
 
      	public void NotifyBatteryStatusChanged(TaltaRel.BatteryStatusChangedEventArgs battArgs)
      	{
-     		this.BatteryStatusStatusChanged?.Invoke(null, battArgs);
+     		this.BatteryStatusChanged?.Invoke(null, battArgs);
      	}
      	public void NotifyBatteryStatusCriticalChanged(TaltaRel.BatteryStatusChangedEventArgs battArgs)
      	{
-     		this.BatteryStatusStatusCriticalChanged?.Invoke(null, battArgs);
+     		this.BatteryStatusCriticalChanged?.Invoke(null, battArgs);
      	}
        	
         /// <summary>
@@ -324,7 +323,7 @@ namespace FenleRix
 		//***************************************************
 	    public void NotifyOpenLockChanged(TaltaRel.ReceiverOpenLockErrorEventArgs lockArgs)
         {
-            // Errors in this list go to OpenLockErrror. Any error not listed here and not NoError
+            // Errors in this list go to OpenLockFailed. Any error not listed here and not NoError
             // raises nothing.
             if (lockArgs.Error == OpenLockError.ConnectionSequenceTimeout ||
                 lockArgs.Error == OpenLockError.DeviceOutOfOTPMemory ||
@@ -354,7 +353,7 @@ namespace FenleRix
 
        	private void RaiseOpenLockError(TaltaRel.ReceiverOpenLockErrorEventArgs error)
        	{
-       	    this.OpenLockErrror?.Invoke(this,error);
+       	    this.OpenLockFailed?.Invoke(this,error);
        	}
 		
 		public void NotifyFirmware(TaltaRel.FirmwareVersionChangedEventArgs fwArgs)

@@ -33,12 +33,12 @@ namespace TaltaRel
         /// <summary>
         /// FindWindow matches by window class name only; IntPtr.Zero means no such window exists.
         /// </summary>
-        public static IntPtr GetAppBrokerWindowHandler()
+        public static IntPtr GetAppBrokerWindowHandle()
         {
             return FindWindow("LOGIPRESENTER_APPBROKER", null);
         }
 
-        public static IntPtr GetManagerWindowHandler()
+        public static IntPtr GetManagerWindowHandle()
         {
             return FindWindow("GARLANIX_PRESENTERMGR", null);
         }
@@ -49,7 +49,7 @@ namespace TaltaRel
         /// </summary>
         public static void CloseOnboarding()
         {
-            System.Diagnostics.Process[] processes = System.Diagnostics.Process.GetProcessesByName("CalreTixOnboarding");
+            System.Diagnostics.Process[] processes = System.Diagnostics.Process.GetProcessesByName(Constants.CyriLia);
             if (processes.Length > 0)
             {
                 FenleRix.Util.Logger.Instance.LogInfo("Onboarding is running, sending close message");
@@ -65,7 +65,7 @@ namespace TaltaRel
         {
             try 
             {
-                foreach (System.Diagnostics.Process process in System.Diagnostics.Process.GetProcessesByName("CalreTixAP"))
+                foreach (System.Diagnostics.Process process in System.Diagnostics.Process.GetProcessesByName(Constants.CalbeliaPresentationAP))
                 {
                     try
                     {
@@ -83,7 +83,7 @@ namespace TaltaRel
 
         public static void CloseAppBroker()
         {
-            IntPtr appBroker = GetAppBrokerWindowHandler();
+            IntPtr appBroker = GetAppBrokerWindowHandle();
             if (appBroker != IntPtr.Zero)
             {
                 FenleRix.Util.Logger.Instance.LogInfo("App broker is running, sending close message");
@@ -93,7 +93,7 @@ namespace TaltaRel
 
         public static void CloseManager()
         {
-            IntPtr manager = GetManagerWindowHandler();
+            IntPtr manager = GetManagerWindowHandle();
             if (manager != IntPtr.Zero)
             {
                 FenleRix.Util.Logger.Instance.LogInfo("Manager is running, sending close message");

@@ -100,7 +100,7 @@ namespace FenleRix.Util
                         // ProcessMessage raises events that UI objects handle, so it must run on
                         // the application dispatcher. If Application.Current is null here, the
                         // outer catch ends the dispatcher loop for good.
-                        Application.Current.Dispatcher.Invoke((System.Action)(() =>
+                        Application.Current.Dispatcher.Invoke(() =>
                         {
                             // Every exception is contained per message, so one message with a
                             // missing field or invalid JSON does not stop the loop.
@@ -112,7 +112,7 @@ namespace FenleRix.Util
                             {
                                 Logger.Instance.LogError("[PIPEIPC] [WARN]: PipeServer ProcessMessage caught " + exc.GetType().Name + ": " + exc.Message);
                             }
-                        }));
+                        });
                     }
                 }
             }
@@ -136,7 +136,7 @@ namespace FenleRix.Util
         {
             // Encoding.Default is the system ANSI code page. The manager must write with the same
             // encoding, or non-ASCII text such as device names will be garbled.
-            Decoder d = Encoding.Default.GetDecoder();
+            Decoder decoder = Encoding.Default.GetDecoder();
             // Messages longer than 256 bytes arrive over several Read calls. IsMessageComplete
             // tells the loop when to stop appending; a 600-byte message takes reads of 256, 256
             // and 88.
@@ -167,15 +167,15 @@ namespace FenleRix.Util
                                 // across two reads. Its bytes are emitted on the next read, so
                                 // charCount can be smaller than numBytes and never exceeds it. The
                                 // 256-char buffer is therefore enough.
-                                int charCount = d.GetCharCount(bytes, 0, numBytes);
-                                d.GetChars(bytes, 0, numBytes, chars, 0);
+                                int charCount = decoder.GetCharCount(bytes, 0, numBytes);
+                                decoder.GetChars(bytes, 0, numBytes, chars, 0);
                                 msg.Append(chars, 0, charCount);
                             }
                         } while (numBytes > 0 && !_pipeServer.IsMessageComplete);
 
                         // Clears any partial character left over, so a truncated message cannot
                         // corrupt the first character of the next one.
-                        d.Reset();
+                        decoder.Reset();
                         // A read of 0 bytes means the client closed or broke the connection.
                         // Whatever was collected for that message is dropped rather than queued.
                         if (numBytes > 0)

@@ -13,7 +13,7 @@ namespace FenleRix.IPC.Types.DFU
             // Only the low 16 bits of wParam are used, and any higher bits are dropped.
             _rawDFUEvent = new Dword(wParam).LoWord;
             _dfuState = (DFUState)(byte)(_rawDFUEvent & 0xFF);
-            _dfuEventType = (DFUEventType)(byte)((((UInt16)_rawDFUEvent)>>8) & 0xFF);
+            _dfuEventType = (DFUEventType)(byte)((_rawDFUEvent>>8) & 0xFF);
         }
         public DFUEvent(DFUState dfuState, DFUEventType dfuEventType)
         {
