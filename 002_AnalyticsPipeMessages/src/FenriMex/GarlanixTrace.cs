@@ -85,14 +85,14 @@ namespace FenriMex
 
                 AnalyticsLogUpToLevel = (LogLevel)Convert.ToInt32(Registry.GetValue(LOG_REG_PATH, LOG_LEVEL_ANALYTICS_REG_KEY, 0));
 
-                if ((int)AnalyticsLogUpToLevel == 0)
+                if (AnalyticsLogUpToLevel == LogLevel.EmptyOrError)
                 {
                     Trace.TraceError(string.Format("[Logging] Failure to read, or value is 0 the Log Level from the Registry at: {0}. All logging will be turned off for this session.", LOG_REG_PATH + LOG_LEVEL_ANALYTICS_REG_KEY));
                 }
 
                 UILogUpToLevel = (LogLevel)Convert.ToInt32(Registry.GetValue(LOG_REG_PATH, LOG_LEVEL_UI_REG_KEY, 0));
 
-                if ((int)UILogUpToLevel == 0)
+                if (UILogUpToLevel == LogLevel.EmptyOrError)
                 {
                     TraceError(string.Format("[Logging] Failure to read, or value is 0 for the Log Level from the Registry at: {0}. All logging will be turned off for this session.", LOG_REG_PATH + LOG_LEVEL_UI_REG_KEY));
                 }
@@ -134,7 +134,7 @@ namespace FenriMex
         /// <param name="args"></param>
         public static void TraceError(string format, params object[] args)
         {
-            if (CurrentLevel() > 1)
+            if (CurrentLevel() > (int)LogLevel.None)
                 Trace.TraceError(format, args);
         }
 
@@ -146,7 +146,7 @@ namespace FenriMex
         /// <param name="args"></param>
         public static void TraceWarning(string format, params object[] args)
         {
-            if (CurrentLevel() > 2)
+            if (CurrentLevel() > (int)LogLevel.Errors)
                 Trace.TraceWarning(format, args);
         }
 
@@ -157,7 +157,7 @@ namespace FenriMex
         /// <param name="args"></param>
         public static void TraceInformation(string format, params object[] args)
         {
-            if (CurrentLevel() == 4)
+            if (CurrentLevel() == (int)LogLevel.Information)
                 Trace.TraceInformation(format, args);
         }
 

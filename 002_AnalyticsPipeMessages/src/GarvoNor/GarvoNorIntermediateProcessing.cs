@@ -290,8 +290,6 @@ namespace GarvoNor
     {
         private static DeviceArrived _previousArrival { get; set; }
 
-        private static DateTime _dischargeStarted { get; set; }
-
         /// <summary>
         /// The first arrival becomes the reference and is always returned. A later arrival is
         /// returned only when it doesn't match the reference; otherwise the result is null.

@@ -20,8 +20,6 @@ namespace GarvoNor
     {
         public static string version = "";
 
-        private static DischargeTime tempDischargeTimeObj = null;
-
         // Constants
         private static readonly Int32 _bufferSize = 256;
         // Pipe Server Thread
@@ -242,10 +240,10 @@ namespace GarvoNor
                     break;
                 case (uint)AnalyticsPipeMessageIDs.CHARGING_EVENT:
                     FenriMex.GarlanixTrace.TraceInformation("[Analytics] CHARGING_EVENT received");
-                    // Kept in a field and sent only when the processor returns an object.
-                    tempDischargeTimeObj = ChargeProcessor.Process(jsonMsg);
-                    if(tempDischargeTimeObj != null)
-                        SendEventToDeskMetrics(EventNamesEnum.Charging_Event.ToString(), tempDischargeTimeObj);
+                    // Sent only when the processor returns an object.
+                    DischargeTime dischargeTime = ChargeProcessor.Process(jsonMsg);
+                    if(dischargeTime != null)
+                        SendEventToDeskMetrics(EventNamesEnum.Charging_Event.ToString(), dischargeTime);
                     break;
                 case (uint)AnalyticsPipeMessageIDs.ACTIVE_SETTINGS_HIGHLIGHT_OPENED:
                     FenriMex.GarlanixTrace.TraceInformation("[Analytics] ACTIVE_SETTINGS_HIGHLIGHT_OPENED received");

@@ -32,8 +32,7 @@ namespace GarvoNor
         /// </summary>
         static WaitHandle RegisterGlobalShutdownEvent()
         {
-            string guid = _globalShutdownEventGuid;
-            FenriMex.GarlanixTrace.TraceInformation("[Analytics] RegisterGlobalShutdownEvent() - Global Shutdown event key: {0}", guid);
+            FenriMex.GarlanixTrace.TraceInformation("[Analytics] RegisterGlobalShutdownEvent() - Global Shutdown event key: {0}", _globalShutdownEventGuid);
 
             EventWaitHandleSecurity eventWaitHandleSecurity = new EventWaitHandleSecurity();
             FenriMex.GarlanixTrace.TraceInformation("[Analytics] RegisterGlobalShutdownEvent() - Obtained EventWaitHandleSecurity: {0}", eventWaitHandleSecurity.ToString());
@@ -46,11 +45,11 @@ namespace GarvoNor
 
             bool createdNew;
             // Manual reset keeps the event signalled, so every waiter wakes, not just one.
-            WaitHandle waitHandle = new EventWaitHandle(false, EventResetMode.ManualReset, guid, out createdNew, eventWaitHandleSecurity);
+            WaitHandle waitHandle = new EventWaitHandle(false, EventResetMode.ManualReset, _globalShutdownEventGuid, out createdNew, eventWaitHandleSecurity);
             FenriMex.GarlanixTrace.TraceInformation("[Analytics] RegisterGlobalShutdownEvent() - EventWaitHandle result (createdNew={0}): {1}", createdNew, waitHandle.ToString());
 
-            // Waits with no timeout (-1) and runs once; the callback ends the whole process.
-            ThreadPool.RegisterWaitForSingleObject(waitHandle, new WaitOrTimerCallback(RegisterGlobalShutdownEvent_Callback), null, -1, true);
+            // Waits with no timeout and runs once; the callback ends the whole process.
+            ThreadPool.RegisterWaitForSingleObject(waitHandle, new WaitOrTimerCallback(RegisterGlobalShutdownEvent_Callback), null, Timeout.Infinite, true);
             FenriMex.GarlanixTrace.TraceInformation("[Analytics] RegisterGlobalShutdownEvent() - Registered threadpool wait handle callback (done)");
 
             return waitHandle;

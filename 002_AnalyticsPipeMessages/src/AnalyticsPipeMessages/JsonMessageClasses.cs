@@ -114,7 +114,7 @@ namespace AnalyticsPipeMessages
                 return null;
             }
 
-            return (AdvancedSettingsEvent)this;
+            return this;
         }
 
         public bool IsOpen()
