@@ -28,13 +28,13 @@ namespace Calbelia.CalreTix.InstallerApp
             {
             }
 
-            Mutex minstance;
-            bool bFlag = false;
-            // bFlag comes back false when another process already owns the named mutex. The owning
-            // instance holds it for its whole run.
-            minstance = new Mutex(true, "LogPresentationInstaller", out bFlag);
+            Mutex singleInstanceMutex;
+            bool createdNew = false;
+            // createdNew comes back false when another process already owns the named mutex. The
+            // owning instance holds it for its whole run.
+            singleInstanceMutex = new Mutex(true, "LogPresentationInstaller", out createdNew);
 
-            if (bFlag == false)
+            if (createdNew == false)
             {
                 try
                 {
@@ -45,9 +45,7 @@ namespace Calbelia.CalreTix.InstallerApp
                 {
                 }
 
-                string err = Properties.Resources.strAnotherInstance;
-                string title = Properties.Resources.strMsgTitle;
-                MessageBox.Show(err, title);
+                MessageBox.Show(Properties.Resources.strAnotherInstance, Properties.Resources.strMsgTitle);
                 Application.Exit();
                 return;
             }
@@ -84,8 +82,7 @@ namespace Calbelia.CalreTix.InstallerApp
                     {
                     }
 
-                    string last3 = commandLineParams[3];
-                    bSwUpdate = (last3 == "downloadupdate=yes");
+                    bSwUpdate = (commandLineParams[3] == "downloadupdate=yes");
                 }
 
                 strVersion = commandLineParams[1];
@@ -96,7 +93,7 @@ namespace Calbelia.CalreTix.InstallerApp
                 frmAnimation MainForm = new frmAnimation();
                 // Cultures must be set before ShouldProceedWithInstall and the form's Load read
                 // localized resources.
-                MainForm.CongfigureLocalization();
+                MainForm.ConfigureLocalization();
                 if (MainForm.ShouldProceedWithInstall(strVersion, strTempPath, bSwUpdate))
                 {
                     try
@@ -124,7 +121,7 @@ namespace Calbelia.CalreTix.InstallerApp
             }
             // Keeps the mutex reachable until Application.Run has returned; otherwise it could be
             // collected during the run, ending the single-instance guard.
-            GC.KeepAlive(minstance);
+            GC.KeepAlive(singleInstanceMutex);
         }
     }
 }
