@@ -63,7 +63,7 @@ namespace CalreTix.Tests
         private bool Start(string version = "2.5.0", bool downloadUpdate = false)
         {
             _form = new frmAnimation();
-            _form.CongfigureLocalization();
+            _form.ConfigureLocalization();
             if (!_form.ShouldProceedWithInstall(version, _setupFolder, downloadUpdate))
                 return false;
             _form.Show();
@@ -73,7 +73,7 @@ namespace CalreTix.Tests
         private T Field<T>(object owner, string name) =>
             (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
 
-        private UserControl1 Animation => Field<UserControl1>(_form, "ctrlAnimation");
+        private AnimationControl Animation => Field<AnimationControl>(_form, "ctrlAnimation");
 
         private static void Click(Control control) =>
             typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty });
@@ -97,7 +97,7 @@ namespace CalreTix.Tests
             PumpUntil(() => false, 300);
 
             Assert.True(Field<Panel>(_form, "pnlEula").Visible);
-            Assert.Equal("WELCOME TO CALBELIA PRESENTATION SOFTWARE!", Field<Label>(_form, "lblWelcomeTitile").Text);
+            Assert.Equal("WELCOME TO CALBELIA PRESENTATION SOFTWARE!", Field<Label>(_form, "lblWelcomeTitle").Text);
             var eula = Field<LinkLabel>(_form, "llblEulaMessage");
             Assert.Equal("Calbelia Presentation End User License Agreement", eula.Text.Substring(eula.LinkArea.Start, eula.LinkArea.Length));
             Assert.Equal("Install", Field<Label>(_form, "lblInstall").Text);
@@ -159,7 +159,7 @@ namespace CalreTix.Tests
             PumpUntil(() => false, 300);
 
             Assert.Equal("Calvara Presentation Software", _form.Text);
-            Assert.Equal("WELCOME TO CALVARA PRESENTATION SOFTWARE!", Field<Label>(_form, "lblWelcomeTitile").Text);
+            Assert.Equal("WELCOME TO CALVARA PRESENTATION SOFTWARE!", Field<Label>(_form, "lblWelcomeTitle").Text);
             Assert.True(Field<bool>(_form, "m_bCalvara"));
         }
 

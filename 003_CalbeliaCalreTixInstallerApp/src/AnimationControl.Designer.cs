@@ -1,6 +1,6 @@
 namespace Calbelia.CalreTix.InstallerApp
 {
-    partial class UserControl1
+    partial class AnimationControl
     {
         private System.ComponentModel.IContainer components = null;
 
@@ -16,15 +16,15 @@ namespace Calbelia.CalreTix.InstallerApp
         private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();
-            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(UserControl1));
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(AnimationControl));
             this.lblCounter = new System.Windows.Forms.Label();
-            this.timer1 = new System.Windows.Forms.Timer(this.components);
-            this.timer2 = new System.Windows.Forms.Timer(this.components);
+            this.tmrProgress = new System.Windows.Forms.Timer(this.components);
+            this.tmrFade = new System.Windows.Forms.Timer(this.components);
             this.lblPercent = new System.Windows.Forms.Label();
             this.lblInstalling = new System.Windows.Forms.Label();
             this.lblMessage = new System.Windows.Forms.Label();
             this.pctGarlanix = new System.Windows.Forms.PictureBox();
-            this.timer3 = new System.Windows.Forms.Timer(this.components);
+            this.tmrShrink = new System.Windows.Forms.Timer(this.components);
             this.pctCheck = new System.Windows.Forms.PictureBox();
             this.btnClose = new System.Windows.Forms.Button();
             ((System.ComponentModel.ISupportInitialize)(this.pctGarlanix)).BeginInit();
@@ -40,13 +40,13 @@ namespace Calbelia.CalreTix.InstallerApp
             this.lblCounter.UseCompatibleTextRendering = true;
             this.lblCounter.UseMnemonic = false;
             // 
-            // timer1
+            // tmrProgress
             // 
-            this.timer1.Tick += new System.EventHandler(this.timer1_Tick);
+            this.tmrProgress.Tick += new System.EventHandler(this.tmrProgress_Tick);
             // 
-            // timer2
+            // tmrFade
             // 
-            this.timer2.Tick += new System.EventHandler(this.timer2_Fade);
+            this.tmrFade.Tick += new System.EventHandler(this.tmrFade_Tick);
             // 
             // lblPercent
             // 
@@ -78,9 +78,9 @@ namespace Calbelia.CalreTix.InstallerApp
             this.pctGarlanix.Name = "pctGarlanix";
             this.pctGarlanix.TabStop = false;
             // 
-            // timer3
+            // tmrShrink
             // 
-            this.timer3.Tick += new System.EventHandler(this.timer3_Tick);
+            this.tmrShrink.Tick += new System.EventHandler(this.tmrShrink_Tick);
             // 
             // pctCheck
             // 
@@ -103,7 +103,7 @@ namespace Calbelia.CalreTix.InstallerApp
             this.btnClose.UseVisualStyleBackColor = false;
             this.btnClose.Click += new System.EventHandler(this.btnClose_Click);
             // 
-            // UserControl1
+            // AnimationControl
             // 
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Inherit;
             resources.ApplyResources(this, "$this");
@@ -115,8 +115,8 @@ namespace Calbelia.CalreTix.InstallerApp
             this.Controls.Add(this.lblMessage);
             this.Controls.Add(this.lblInstalling);
             this.Controls.Add(this.lblPercent);
-            this.Name = "UserControl1";
-            this.Load += new System.EventHandler(this.UserControl1_Load);
+            this.Name = "AnimationControl";
+            this.Load += new System.EventHandler(this.AnimationControl_Load);
             ((System.ComponentModel.ISupportInitialize)(this.pctGarlanix)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.pctCheck)).EndInit();
             this.ResumeLayout(false);
@@ -124,13 +124,13 @@ namespace Calbelia.CalreTix.InstallerApp
         }
 
         private System.Windows.Forms.Label lblCounter;
-        private System.Windows.Forms.Timer timer1;
-        private System.Windows.Forms.Timer timer2;
+        private System.Windows.Forms.Timer tmrProgress;
+        private System.Windows.Forms.Timer tmrFade;
         private System.Windows.Forms.Label lblPercent;
         private System.Windows.Forms.Label lblInstalling;
         private System.Windows.Forms.Label lblMessage;
         private System.Windows.Forms.PictureBox pctGarlanix;
-        private System.Windows.Forms.Timer timer3;
+        private System.Windows.Forms.Timer tmrShrink;
         private System.Windows.Forms.PictureBox pctCheck;
         private System.Windows.Forms.Button btnClose;
     }

@@ -13,7 +13,7 @@ using System.Security.AccessControl;
 
 namespace Calbelia.CalreTix.InstallerApp
 {
-    public partial class UserControl1 : UserControl
+    public partial class AnimationControl : UserControl
     {
         private Rectangle vRect = new Rectangle(0, 0, 0, 0);
         private Color redColor = Color.FromArgb(255, 0, 0);
@@ -40,7 +40,7 @@ namespace Calbelia.CalreTix.InstallerApp
         private Boolean m_InstallComplete = false;
         private Boolean bCheckForOnBoardingIsRunning = false;
         private Boolean m_bCalvara = false; // for upgrades of Calvara installs
-        public UserControl1()
+        public AnimationControl()
         {
             InitializeComponent();
 
@@ -71,11 +71,11 @@ namespace Calbelia.CalreTix.InstallerApp
             }
         }
 
-        private void UserControl1_Load(object sender, System.EventArgs e)
+        private void AnimationControl_Load(object sender, System.EventArgs e)
         {
             string flagsMsg = "update flag = " + Convert.ToString(m_Update) + "   SWUpdate flag = " + Convert.ToString(m_SwUpdate);
             LogEvent(flagsMsg);
-            RegisterGlobalShutdownEvent();
+            RegisterGlobalInstallDoneEvent();
 
             // Parent must already be set. The control fills it from its origin.
             this.Width = this.Parent.Width;
@@ -111,7 +111,7 @@ namespace Calbelia.CalreTix.InstallerApp
             this.Invalidate();
         }
 
-        private void timer1_Tick(object sender, EventArgs e)
+        private void tmrProgress_Tick(object sender, EventArgs e)
         {
             // Hang on at 90% if install not yet complete
             int stopAtValue = nEndValue * 90 / 100;
@@ -154,7 +154,7 @@ namespace Calbelia.CalreTix.InstallerApp
             // full size before the finish step on tick 104.
             if (nStartValue >= 104)
             {
-                timer1.Enabled = false;
+                tmrProgress.Enabled = false;
                 // Resetting the counter lets a later StartProgress call begin again.
                 nStartValue = 0;
 
@@ -179,13 +179,13 @@ namespace Calbelia.CalreTix.InstallerApp
                         btnClose.BringToFront();
 
                         // A 4 ms interval makes the shrink and the button slide run quickly.
-                        timer3.Interval = 4;
-                        timer3.Start();
+                        tmrShrink.Interval = 4;
+                        tmrShrink.Start();
                     }
                     else
                     {
-                        timer2.Interval = 18;
-                        timer2.Start();
+                        tmrFade.Interval = 18;
+                        tmrFade.Start();
                     }
 
                     // For manual update to work
@@ -204,8 +204,8 @@ namespace Calbelia.CalreTix.InstallerApp
                         StartOnBoarding();
                     }).Start();
 
-                    timer2.Interval = 18;
-                    timer2.Start();
+                    tmrFade.Interval = 18;
+                    tmrFade.Start();
                 }
             }
         }
@@ -215,14 +215,14 @@ namespace Calbelia.CalreTix.InstallerApp
         /// acting. In the onboarding case it polls until the onboarding window appears or more than
         /// 300 ticks (about 5.4 s) pass.
         /// </summary>
-        private void timer2_Fade(object sender, EventArgs e)
+        private void tmrFade_Tick(object sender, EventArgs e)
         {
             if (nWaitSplash > 30)
             {
                 if (m_Update)
                 {
                     // Only the update case without SwUpdate reaches here, because the SwUpdate
-                    // path runs timer3 instead of timer2.
+                    // path runs tmrShrink instead of tmrFade.
                     Application.Exit();
                 }
                 else if (bCheckForOnBoardingIsRunning)
@@ -237,7 +237,7 @@ namespace Calbelia.CalreTix.InstallerApp
                 }
                 else
                 {
-                    timer2.Enabled = false;
+                    tmrFade.Enabled = false;
                     ParentForm.Close();
                 }
             }
@@ -248,7 +248,7 @@ namespace Calbelia.CalreTix.InstallerApp
         /// This shrinks the circle at twice the growth rate while keeping it centred, since X and Y
         /// move by half the width change, until it is no wider than the check image.
         /// </summary>
-        private void timer3_Tick(object sender, EventArgs e)
+        private void tmrShrink_Tick(object sender, EventArgs e)
         {
             if (vRect.Width > pctCheck.Width)
             {
@@ -276,7 +276,7 @@ namespace Calbelia.CalreTix.InstallerApp
             }
             else
             {
-                timer3.Enabled = false;
+                tmrShrink.Enabled = false;
 
                 // This centres the check image in the space the shrunken circle leaves.
                 pctCheck.Left = (this.Width - pctCheck.Width) / 2;
@@ -347,39 +347,39 @@ namespace Calbelia.CalreTix.InstallerApp
             return bLaunched;
         }
 
-        private void RegisterGlobalShutdownEvent()
+        private void RegisterGlobalInstallDoneEvent()
         {
             string eventKey = @"Global\LPresenterInstallDoneGlobal-{8644BAC0-C5C3-4a6f-B1E3-C30D7DC8ABD1}";
-            Trace.TraceInformation("RegisterGlobalShutdownEvent() - Global Shutdown event key: {0}", eventKey);
+            Trace.TraceInformation("RegisterGlobalInstallDoneEvent() - Global Install Done event key: {0}", eventKey);
 
             bool createdNew;
             // Create a new security construct for unmanaged platform interop
             var eventSecurity = new EventWaitHandleSecurity();
 
             // Allow any user to signal the event
-            Trace.TraceInformation("RegisterGlobalShutdownEvent() - Obtained EventWaitHandleSecurity: {0}", eventSecurity.ToString());
+            Trace.TraceInformation("RegisterGlobalInstallDoneEvent() - Obtained EventWaitHandleSecurity: {0}", eventSecurity.ToString());
 
             // Everyone gets full control so that setup running under another account or elevated
             // token can open and set this Global\ event.
             var everyoneId = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
             eventSecurity.AddAccessRule(new EventWaitHandleAccessRule(everyoneId, EventWaitHandleRights.FullControl, AccessControlType.Allow));
-            Trace.TraceInformation("RegisterGlobalShutdownEvent() - Added EventWaitHandleAccessRule for Everyone");
+            Trace.TraceInformation("RegisterGlobalInstallDoneEvent() - Added EventWaitHandleAccessRule for Everyone");
 
             // Create the global event wait handle
-            var globalShutdownEvent = new EventWaitHandle(false, EventResetMode.ManualReset, eventKey, out createdNew, eventSecurity);
+            var installDoneEvent = new EventWaitHandle(false, EventResetMode.ManualReset, eventKey, out createdNew, eventSecurity);
             // If the event already exists, the existing one is opened and keeps its state. A
             // manual-reset event that is already set stays signalled, so the wait below fires at
-            // once. With -1 and true, it waits forever and calls back only once.
-            Trace.TraceInformation("RegisterGlobalShutdownEvent() - EventWaitHandle result (createdNew={0}): {1}", createdNew, globalShutdownEvent.ToString());
+            // once. With Timeout.Infinite and true, it waits forever and calls back only once.
+            Trace.TraceInformation("RegisterGlobalInstallDoneEvent() - EventWaitHandle result (createdNew={0}): {1}", createdNew, installDoneEvent.ToString());
 
             // Register a wait handler for the event
-            ThreadPool.RegisterWaitForSingleObject(globalShutdownEvent, RegisterGlobalEventInstallDone_Callback, null, -1, (bool)true);
-            Trace.TraceInformation("RegisterGlobalShutdownEvent() - Registered threadpool wait handle callback (done)");
+            ThreadPool.RegisterWaitForSingleObject(installDoneEvent, RegisterGlobalEventInstallDone_Callback, null, Timeout.Infinite, true);
+            Trace.TraceInformation("RegisterGlobalInstallDoneEvent() - Registered threadpool wait handle callback (done)");
         }
 
         /// <summary>
         /// This runs on a thread-pool thread. The flag only ever goes from false to true and is
-        /// read by timer1_Tick on the UI thread.
+        /// read by tmrProgress_Tick on the UI thread.
         /// </summary>
         private void RegisterGlobalEventInstallDone_Callback(object state, bool timedOut)
         {
@@ -415,10 +415,10 @@ namespace Calbelia.CalreTix.InstallerApp
             }).Start();
             // This requires nMaxValue > nMinValue, because equal values divide by zero. For
             // example, 0..100 over 10 seconds gives a 100 ms tick.
-            timer1.Interval = (nTimeSeconds * 1000) / (nMaxValue - nMinValue);
+            tmrProgress.Interval = (nTimeSeconds * 1000) / (nMaxValue - nMinValue);
             // Ticks arrive through the UI message loop, so none runs before nStartValue and
             // nEndValue are set below, even though the timer starts first.
-            timer1.Start();
+            tmrProgress.Start();
             nStartValue = nMinValue;
             nEndValue = nMaxValue;
 
@@ -502,7 +502,7 @@ namespace Calbelia.CalreTix.InstallerApp
             {
                 // A null or empty path, or a missing Setup.exe, returns false without launching
                 // anything.
-                string tempLocation = Path.Combine(strTempPath, "Setup.exe");
+                string tempLocation = Path.Combine(strTempPath, frmAnimation.InstallerExe);
                 if (File.Exists(tempLocation))
                 {
 
@@ -563,15 +563,15 @@ namespace Calbelia.CalreTix.InstallerApp
             if (m_bCalvara)
             {
                 strBasePath = "C:\\Program Files\\Calvara\\CalreTix";
-                strPath = "C:\\Program Files\\Calvara\\CalreTix\\RunNe.exe"; ;
+                strPath = "C:\\Program Files\\Calvara\\CalreTix\\RunNe.exe";
             }
             else
             {
                 strBasePath = "C:\\Program Files\\Calbelia\\CalreTix";
-                strPath = "C:\\Program Files\\Calbelia\\CalreTix\\RunNe.exe"; ;
+                strPath = "C:\\Program Files\\Calbelia\\CalreTix\\RunNe.exe";
             }
 
-            String appExe = Path.Combine(strBasePath, "CalreTix.exe");
+            String appExe = Path.Combine(strBasePath, frmAnimation.BrokerExe);
 
             // wants UI to show
             string showMenuArg = appExe + " @/showmenu";

@@ -44,10 +44,10 @@ namespace Calbelia.CalreTix.InstallerApp
             this.btnCancel = new System.Windows.Forms.Button();
             this.llblEulaMessage = new System.Windows.Forms.LinkLabel();
             this.btnInstall = new System.Windows.Forms.Button();
-            this.lblWelcomeTitile = new System.Windows.Forms.Label();
+            this.lblWelcomeTitle = new System.Windows.Forms.Label();
             this.pctGarlanix = new System.Windows.Forms.PictureBox();
             this.tmrNoMoreTopmost = new System.Windows.Forms.Timer(this.components);
-            this.ctrlAnimation = new UserControl1();
+            this.ctrlAnimation = new AnimationControl();
             this.pnlEula.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.pctGarlanix)).BeginInit();
             this.SuspendLayout();
@@ -60,7 +60,7 @@ namespace Calbelia.CalreTix.InstallerApp
             this.pnlEula.Controls.Add(this.btnCancel);
             this.pnlEula.Controls.Add(this.llblEulaMessage);
             this.pnlEula.Controls.Add(this.btnInstall);
-            this.pnlEula.Controls.Add(this.lblWelcomeTitile);
+            this.pnlEula.Controls.Add(this.lblWelcomeTitle);
             this.pnlEula.Name = "pnlEula";
             // 
             // lblInstall
@@ -117,12 +117,12 @@ namespace Calbelia.CalreTix.InstallerApp
             this.btnInstall.UseVisualStyleBackColor = false;
             this.btnInstall.Click += new System.EventHandler(this.btnInstall_Click);
             // 
-            // lblWelcomeTitile
+            // lblWelcomeTitle
             // 
-            resources.ApplyResources(this.lblWelcomeTitile, "lblWelcomeTitile");
-            this.lblWelcomeTitile.Name = "lblWelcomeTitile";
-            this.lblWelcomeTitile.UseCompatibleTextRendering = true;
-            this.lblWelcomeTitile.UseMnemonic = false;
+            resources.ApplyResources(this.lblWelcomeTitle, "lblWelcomeTitle");
+            this.lblWelcomeTitle.Name = "lblWelcomeTitle";
+            this.lblWelcomeTitle.UseCompatibleTextRendering = true;
+            this.lblWelcomeTitle.UseMnemonic = false;
             // 
             // pctGarlanix
             // 
@@ -157,7 +157,7 @@ namespace Calbelia.CalreTix.InstallerApp
             this.MinimizeBox = false;
             this.Name = "frmAnimation";
             this.TopMost = true;
-            this.Load += new System.EventHandler(this.Form1_Load);
+            this.Load += new System.EventHandler(this.frmAnimation_Load);
             this.Shown += new System.EventHandler(this.frmAnimation_Shown);
             this.pnlEula.ResumeLayout(false);
             this.pnlEula.PerformLayout();
@@ -168,13 +168,13 @@ namespace Calbelia.CalreTix.InstallerApp
 
         #endregion
 
-        private UserControl1 ctrlAnimation;
+        private AnimationControl ctrlAnimation;
         private System.Windows.Forms.Panel pnlEula;
         private System.Windows.Forms.Button btnInstall;
         private System.Windows.Forms.Button btnCancel;
         private System.Windows.Forms.PictureBox pctGarlanix;
         private System.Windows.Forms.LinkLabel llblEulaMessage;
-        private System.Windows.Forms.Label lblWelcomeTitile;
+        private System.Windows.Forms.Label lblWelcomeTitle;
         private System.Windows.Forms.Timer tmrNoMoreTopmost;
         private System.Windows.Forms.Label lblCancel;
         private System.Windows.Forms.Label lblInstall;

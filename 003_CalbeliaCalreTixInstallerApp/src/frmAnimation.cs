@@ -72,7 +72,7 @@ namespace Calbelia.CalreTix.InstallerApp
         /// licence panel. Any exception is only traced, so the form still shows with whatever had
         /// been set.
         /// </summary>
-        private void Form1_Load(object sender, EventArgs e)
+        private void frmAnimation_Load(object sender, EventArgs e)
         {
             try
             {
@@ -139,8 +139,8 @@ namespace Calbelia.CalreTix.InstallerApp
                             welcomeMessage = welcomeMessage.Replace("CALBELIA", "CALVARA");
                             welcomeMessage = welcomeMessage.Replace("Calbelia", "Calvara");
                         }
-                        lblWelcomeTitile.Font = new Font(pfc.Families[0], 30F, FontStyle.Bold, GraphicsUnit.Point);
-                        lblWelcomeTitile.Text = string.Format(welcomeMessage, Environment.NewLine);
+                        lblWelcomeTitle.Font = new Font(pfc.Families[0], 30F, FontStyle.Bold, GraphicsUnit.Point);
+                        lblWelcomeTitle.Text = string.Format(welcomeMessage, Environment.NewLine);
                     }
 
                     string userEULAMessage = Resources.strUserAgreement;
@@ -276,7 +276,7 @@ namespace Calbelia.CalreTix.InstallerApp
         /// </summary>
         public void InitializeCultures()
         {
-            if (Calbelia.CalreTix.InstallerApp.Properties.Settings.Default.UseAppCultureInfo)
+            if (Settings.Default.UseAppCultureInfo)
             {
                 UpdateCurrentCulture(Settings.Default.AppCulture);
                 UpdateCurrentUiCulture(Settings.Default.AppUICulture);
@@ -290,7 +290,7 @@ namespace Calbelia.CalreTix.InstallerApp
             }
         }
 
-        public void CongfigureLocalization()
+        public void ConfigureLocalization()
         {
             InitializeCultures();
         }
@@ -354,7 +354,7 @@ namespace Calbelia.CalreTix.InstallerApp
 
             if (!String.IsNullOrEmpty(pathPrereq))
             {
-                string filePath = Path.Combine(pathPrereq, "Setup.exe");
+                string filePath = Path.Combine(pathPrereq, InstallerExe);
                 if (File.Exists(filePath))
                 {
                     Process p = new Process();
