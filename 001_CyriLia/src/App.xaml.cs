@@ -83,7 +83,7 @@ namespace CyriLia
                 }
             }
 
-            CongfigureLocalization(culture);
+            ConfigureLocalization(culture);
 
             //Try to (re)start the Analytics process, if the process was launched before then we ignore this opperation
             try
@@ -110,9 +110,9 @@ namespace CyriLia
             Boolean value = false;
             try
             {
-                using (Microsoft.Win32.RegistryKey hklm = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.CurrentUser, Microsoft.Win32.RegistryView.Default))
+                using (Microsoft.Win32.RegistryKey hkcu = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.CurrentUser, Microsoft.Win32.RegistryView.Default))
                 {
-                    using (Microsoft.Win32.RegistryKey key = hklm.OpenSubKey(@"SOFTWARE\Calbelia\CalbeliaPresenter", /* writable */ true))
+                    using (Microsoft.Win32.RegistryKey key = hkcu.OpenSubKey(@"SOFTWARE\Calbelia\CalbeliaPresenter", /* writable */ true))
                     {
                         if (key == null)
                         {
@@ -156,9 +156,9 @@ namespace CyriLia
         /// reads CurrentCulture. OverrideMetadata throws if it runs twice for the same type, so
         /// this runs once per process.
         /// </summary>
-        private void CongfigureLocalization(String culture)
+        private void ConfigureLocalization(String culture)
         {
-            Logger.Instance.LogInfo("CongfigureLocalization entered");
+            Logger.Instance.LogInfo("ConfigureLocalization entered");
 
             // initialize i18n
             InitializeCultures(culture);

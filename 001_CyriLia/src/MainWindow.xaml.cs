@@ -73,8 +73,8 @@ namespace CyriLia
 
             // The UI process is matched by name. If none is running, it is started before the tour
             // begins.
-            Process[] pname = Process.GetProcessesByName("CalreTixUI");
-            if (pname.Length == 0)
+            Process[] uiProcesses = Process.GetProcessesByName("CalreTixUI");
+            if (uiProcesses.Length == 0)
             {
                 Logger.Instance.LogInfo("UI not detected while launching the OnBoarding - launching UI");
                 _onboarding.StartGalroNoUIExe();
@@ -307,10 +307,10 @@ namespace CyriLia
 
             _currentError = error;
 
-            LocalizationRegionConverter speechLanguage = new LocalizationRegionConverter();
+            LocalizationRegionConverter regionConverter = new LocalizationRegionConverter();
             // The support address is resolved once per error and captured by the button actions. A
             // blank result skips opening a browser but still closes.
-            string supportUrl = speechLanguage.Convert(null, typeof(string), Properties.Resources.SpotlightSupportPage, null).ToString();
+            string supportUrl = regionConverter.Convert(null, typeof(string), Properties.Resources.SpotlightSupportPage, null).ToString();
 
             // Unlike state changes, this uses FindResource, which throws. Every state reported
             // with an error must define both an Entry and an Exit storyboard.

@@ -44,13 +44,13 @@ namespace CyriLia
             try
             {
                 string userSettings = Path.Combine(SpecialFolder.GetFolderPath(SpecialFolder.SpecialFolderId.DevicesLocation), "userSettings.json");
-                string deviceSettings = Path.Combine(SpecialFolder.GetFolderPath(SpecialFolder.SpecialFolderId.DevicesLocation), string.Format("{0}.xml", "6b503"));
-                string optionsSettings = Path.Combine(SpecialFolder.GetFolderPath(SpecialFolder.SpecialFolderId.DevicesLocation), string.Format("{0}.xml", "options"));
+                string deviceSettings = Path.Combine(SpecialFolder.GetFolderPath(SpecialFolder.SpecialFolderId.DevicesLocation), string.Format("{0}.xml", Constants.BosphorusModelId));
+                string optionsSettings = Path.Combine(SpecialFolder.GetFolderPath(SpecialFolder.SpecialFolderId.DevicesLocation), string.Format("{0}.xml", Constants.GlobalOptionsSettingsFileName));
 
                 // Build product device settings path
-                string productDeviceUserSettings = Path.Combine(SpecialFolder.GetFolderPath(SpecialFolder.SpecialFolderId.DevicesLocation), string.Format("..\\..\\Devices\\{0}\\userSettings.json", "6b503"));
-                string productDeviceSettings = Path.Combine(SpecialFolder.GetFolderPath(SpecialFolder.SpecialFolderId.DevicesLocation), string.Format("..\\..\\Devices\\{0}\\{0}.xml", "6b503"));
-                string productDeviceOptionsSettings = Path.Combine(SpecialFolder.GetFolderPath(SpecialFolder.SpecialFolderId.DevicesLocation), string.Format("..\\..\\Devices\\{0}.xml", "options"));
+                string productDeviceUserSettings = Path.Combine(SpecialFolder.GetFolderPath(SpecialFolder.SpecialFolderId.DevicesLocation), string.Format("..\\..\\Devices\\{0}\\userSettings.json", Constants.BosphorusModelId));
+                string productDeviceSettings = Path.Combine(SpecialFolder.GetFolderPath(SpecialFolder.SpecialFolderId.DevicesLocation), string.Format("..\\..\\Devices\\{0}\\{0}.xml", Constants.BosphorusModelId));
+                string productDeviceOptionsSettings = Path.Combine(SpecialFolder.GetFolderPath(SpecialFolder.SpecialFolderId.DevicesLocation), string.Format("..\\..\\Devices\\{0}.xml", Constants.GlobalOptionsSettingsFileName));
 
                 // check if product device settings exists
                 if ((!File.Exists(productDeviceSettings)) || (!File.Exists(productDeviceUserSettings)) || !File.Exists(productDeviceOptionsSettings))
@@ -183,7 +183,7 @@ namespace CyriLia
             System.Threading.ThreadPool.RegisterWaitForSingleObject(globalEvent,
                                                                     RegisterGlobalShutdownEvent_Callback,
                                                                     null,
-                                                                    -1,
+                                                                    Timeout.Infinite,
                                                                     true);
 
             Logger.Instance.LogInfo("RegisterGlobalShutdownEvent() - Registered threadpool wait handle callback (done)");
@@ -215,7 +215,7 @@ namespace CyriLia
                 try
                 {
                     Logger.Instance.LogInfo(string.Format("Starting to save settings files."));
-                    string xmlPathName = string.Format("{0}\\devices\\{1}\\{1}.xml", userPath, "6b503");
+                    string xmlPathName = string.Format("{0}\\devices\\{1}\\{1}.xml", userPath, Constants.BosphorusModelId);
                     string vignetteParam = "vignette";
 
                     string xml = File.ReadAllText(xmlPathName);
@@ -229,10 +229,10 @@ namespace CyriLia
                     var activeAttribute = doc.CreateAttribute("isactive");
                     activeAttribute.Value = vignetteParam;
 
-                    var diamater50Attribute = doc.CreateAttribute("diameter");
-                    diamater50Attribute.Value = 50.ToString();
+                    var diameterAttribute = doc.CreateAttribute("diameter");
+                    diameterAttribute.Value = 50.ToString();
 
-                    node.Attributes.Append(diamater50Attribute);
+                    node.Attributes.Append(diameterAttribute);
                     node.Attributes.Append(activeAttribute);
 
                     node = doc.SelectSingleNode("//task[@id='0xb9']/params");
@@ -250,16 +250,16 @@ namespace CyriLia
                     xml = XDocument.Parse(doc.OuterXml).ToString();
 
                     // Save the file
-                    var pathOff = string.Format("{0}\\devices\\{1}\\{1}.xml", userPath, "6b503");
+                    var pathOff = string.Format("{0}\\devices\\{1}\\{1}.xml", userPath, Constants.BosphorusModelId);
                     Directory.CreateDirectory(Path.GetDirectoryName(pathOff));
                     File.Delete(pathOff);
 
                     using (var fs = File.Open(pathOff, FileMode.OpenOrCreate, FileAccess.ReadWrite))
                     {
-                        var writter = new StreamWriter(fs);
-                        writter.Write(xml);
-                        writter.Flush();
-                        writter.Dispose();
+                        var writer = new StreamWriter(fs);
+                        writer.Write(xml);
+                        writer.Flush();
+                        writer.Dispose();
                     }
                     Logger.Instance.LogInfo(string.Format("Finished to save settings files."));
 
@@ -275,14 +275,14 @@ namespace CyriLia
         {
             try
             {
-                string userFilePathUserSettings = string.Format("{0}\\devices\\{1}\\userSettings.json", userPath, "6b503");
-                string userFilePathOdometer = string.Format("{0}\\devices\\{1}\\{1}.xml", userPath, "6b503");
+                string userFilePathUserSettings = string.Format("{0}\\devices\\{1}\\userSettings.json", userPath, Constants.BosphorusModelId);
+                string userFilePathOdometer = string.Format("{0}\\devices\\{1}\\{1}.xml", userPath, Constants.BosphorusModelId);
 
                 string cfgFilePathUserSettings = Path.Combine(installedAppFolder, "userSettings.json");
-                string cfgFilePathOdometer = Path.Combine(installedAppFolder, string.Format("{0}.xml", "6b503"));
+                string cfgFilePathOdometer = Path.Combine(installedAppFolder, string.Format("{0}.xml", Constants.BosphorusModelId));
 
-                string pdFilePathUserSettings = Path.Combine(installedAppFolder, string.Format("..\\..\\Devices\\{0}\\userSettings.json", "6b503"));
-                string pdFilePathOdometer = Path.Combine(installedAppFolder, string.Format("..\\..\\Devices\\{0}\\{0}.xml", "6b503"));
+                string pdFilePathUserSettings = Path.Combine(installedAppFolder, string.Format("..\\..\\Devices\\{0}\\userSettings.json", Constants.BosphorusModelId));
+                string pdFilePathOdometer = Path.Combine(installedAppFolder, string.Format("..\\..\\Devices\\{0}\\{0}.xml", Constants.BosphorusModelId));
 
                 // Duplicate current device settings
                 // User odometer file
@@ -312,8 +312,8 @@ namespace CyriLia
                 // Set device config for tour
                 if (DefaultPresenter != null)
                 {
-                    _ipc.UpdateSettings((uint)DefaultPresenter.DeviceId, 0x1B04, 0xB1);
-                    _ipc.UpdateSettings((uint)DefaultPresenter.DeviceId, 0x2205, 0xB1);
+                    _ipc.UpdateSettings(DefaultPresenter.DeviceId, 0x1B04, 0xB1);
+                    _ipc.UpdateSettings(DefaultPresenter.DeviceId, 0x2205, 0xB1);
                 }
 
             }
@@ -328,7 +328,7 @@ namespace CyriLia
             try
             {
                 // Restore original settings
-                string odometerFileName = string.Format("{0}\\devices\\{1}\\{1}.xml", userPath, "6b503");
+                string odometerFileName = string.Format("{0}\\devices\\{1}\\{1}.xml", userPath, Constants.BosphorusModelId);
                 if (File.Exists(odometerFileName) && File.Exists(odometerFileName + "_"))
                 {
                     File.Delete(odometerFileName);
@@ -345,8 +345,8 @@ namespace CyriLia
             // Restore default device config
             if (DefaultPresenter != null)
             {
-                _ipc.UpdateSettings((uint)DefaultPresenter.DeviceId, 0x1B04, 0xB1);
-                _ipc.UpdateSettings((uint)DefaultPresenter.DeviceId, 0x2205, 0xB1);
+                _ipc.UpdateSettings(DefaultPresenter.DeviceId, 0x1B04, 0xB1);
+                _ipc.UpdateSettings(DefaultPresenter.DeviceId, 0x2205, 0xB1);
             }
 
         }
@@ -458,17 +458,16 @@ namespace CyriLia
             try
             {
                 bool result = false;
-                Mutex m = new Mutex(true, "LogPresenterUI", out result);
+                Mutex uiMutex = new Mutex(true, Constants.MUTEX_NAME_UI, out result);
                 if (result == false)
                 {
-                    m.Close();
+                    uiMutex.Close();
                     return;
                 }
 
-                m.Close();
+                uiMutex.Close();
                 Logger.Instance.LogInfo(string.Format("Trying to start PresenterUI from the onboarding"));
-                string exeToRun = "CalreTixUI.exe";
-                string exeAndPath = Path.Combine(SpecialFolder.GetFolderPath(SpecialFolder.SpecialFolderId.MainAppLocation), exeToRun);
+                string exeAndPath = Path.Combine(SpecialFolder.GetFolderPath(SpecialFolder.SpecialFolderId.MainAppLocation), Constants.GarlanixPresenterUIExe);
                 Process p = new Process
                 {
                     StartInfo =
