@@ -123,9 +123,9 @@ namespace FenleRix
        	}
 
        
-       	public void SendKeepAlive(bool intensity)
+       	public void SendKeepAlive(bool isAlive)
        	{
-       	    PostToMgr.SendKeepAlive(intensity);
+       	    PostToMgr.SendKeepAlive(isAlive);
        	}
        
 	    public void SendPing(int ping)
