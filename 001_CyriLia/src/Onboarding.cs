@@ -457,9 +457,9 @@ namespace CyriLia
         {
             try
             {
-                bool result = false;
-                Mutex uiMutex = new Mutex(true, Constants.MUTEX_NAME_UI, out result);
-                if (result == false)
+                bool createdNew = false;
+                Mutex uiMutex = new Mutex(true, Constants.MUTEX_NAME_UI, out createdNew);
+                if (createdNew == false)
                 {
                     uiMutex.Close();
                     return;
